@@ -18,6 +18,7 @@ namespace Matrox.Utilities.Device
 
 			this.VerifyDaemonStateTimer = new System.Timers.Timer();
 			this.VerifyDaemonStateTimer.Interval = interval;
+			this.VerifyDaemonStateTimer.Elapsed += this.ElapsedTimerCallback;
 			// Enabling here starts the timer before any derived constructor body runs. AutoReset
 			// makes it fire again every interval until Stop is called.
 			this.VerifyDaemonStateTimer.Enabled = true;
