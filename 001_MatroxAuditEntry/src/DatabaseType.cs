@@ -3,7 +3,7 @@ namespace Matrox.AuditEntry
 	/// <summary>
 	/// Type of database used.
 	/// </summary>
-	public enum DatabaseType
+	public enum DataStorageType
 	{
 		/// <summary>
 		/// Unknown database type.
@@ -13,11 +13,11 @@ namespace Matrox.AuditEntry
 		/// <summary>
 		/// File-persisted database type.
 		/// </summary>
-		FileDatabase = 1,
+		File = 1,
 
 		/// <summary>
 		/// In-memory database type.
 		/// </summary>
-		MemoryDatabase = 2
+		Memory = 2
 	}
 }

@@ -422,7 +422,7 @@ namespace ValtaNix.Core
             {
                 switch (e.Change)
                 {
-                    case DeviceListChange.DeviceAdded:
+                    case DeviceListChange.Added:
                         // A repeated 'added' for a known serial is ignored, so the first stored
                         // copy wins. A clone is stored so that the service's object is not kept.
                         if (!this.devicesBySerial.ContainsKey(serial))
@@ -431,7 +431,7 @@ namespace ValtaNix.Core
                         }
 
                         break;
-                    case DeviceListChange.DeviceRemoved:
+                    case DeviceListChange.Removed:
                         // Removing an unknown serial is a no-op, since Dictionary.Remove then just
                         // returns false.
                         this.devicesBySerial.Remove(serial);

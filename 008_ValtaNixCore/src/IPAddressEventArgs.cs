@@ -5,6 +5,7 @@ using System.Net;
 namespace ValtaNix.Core
 {        
     // Provides the IP address of the device an event refers to
+    [Serializable]
     public class IPAddressEventArgs : EventArgs
     {
         public IPAddressEventArgs(IPAddress address)

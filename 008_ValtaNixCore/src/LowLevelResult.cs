@@ -21,16 +21,16 @@ namespace ValtaNix.Core
 
         // Novice interface
         public LowLevelResult(string deviceSerialNumber, LowLevelErrorCode errorCode, ResultSource source)
-            : base(deviceSerialNumber, errorCode == 0 ? ResultValue.Success : ResultValue.Failure, source)
+            : base(deviceSerialNumber, errorCode == 0 ? ResultValue.Success : ResultValue.Fail, source)
         {
             Error = errorCode;
-            // Builds details from the outcome and code, e.g. "Failure: <code name>"; the expert
+            // Builds details from the outcome and code, e.g. "Fail: <code name>"; the expert
             // constructors take caller text instead.
             Details = string.Format(CultureInfo.InvariantCulture, @"{0}: {1}", Value, Error);
         }
 
         public LowLevelResult(string deviceSerialNumber, LowLevelErrorCode errorCode, ResultSource source, Result innerResult)
-            : base(deviceSerialNumber, errorCode == 0 ? ResultValue.Success : ResultValue.Failure, source, innerResult)
+            : base(deviceSerialNumber, errorCode == 0 ? ResultValue.Success : ResultValue.Fail, source, innerResult)
         {
             Error = errorCode;
             Details = string.Format(CultureInfo.InvariantCulture, @"{0}: {1}", Value, Error);
@@ -38,14 +38,14 @@ namespace ValtaNix.Core
 
         // Expert interface
         public LowLevelResult(string deviceSerialNumber, LowLevelErrorCode errorCode, ResultSource source, string details)
-            : base(deviceSerialNumber, errorCode == 0 ? ResultValue.Success : ResultValue.Failure, source, details)
+            : base(deviceSerialNumber, errorCode == 0 ? ResultValue.Success : ResultValue.Fail, source, details)
         {
             Error = errorCode;
         }
 
         // Expert interface
         public LowLevelResult(string deviceSerialNumber, LowLevelErrorCode errorCode, ResultSource source, string details, Result innerResult)
-            : base(deviceSerialNumber, errorCode == 0 ? ResultValue.Success : ResultValue.Failure, source, details, innerResult)
+            : base(deviceSerialNumber, errorCode == 0 ? ResultValue.Success : ResultValue.Fail, source, details, innerResult)
         {
             Error = errorCode;
         }

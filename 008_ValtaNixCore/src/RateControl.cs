@@ -1,4 +1,5 @@
 using System;
+using Matrox.Utilities;
 
 namespace ValtaNix.Core
 {

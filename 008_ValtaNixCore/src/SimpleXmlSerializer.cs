@@ -10,7 +10,7 @@ namespace ValtaNix.Core
     /// <summary>
     /// XML load and save to files; one lock serializes all file access within this process.
     /// </summary>
-    static class SimpleXmlSerializer
+    public static class SimpleXmlSerializer
     {
         private static object syncLock = new object();
 
