@@ -1642,6 +1642,7 @@ namespace Garvevik.Common
 					&& (TargetBitrate == encParam.TargetBitrate)
 					&& (EncodingPreset == encParam.EncodingPreset)
 					&& (Gop == encParam.Gop)
+					&& (RateControl == encParam.RateControl)
 					&& (intAddr == intAddr1)
 					&& (MulticastTtl == encParam.MulticastTtl));
 			}
@@ -1666,6 +1667,7 @@ namespace Garvevik.Common
 					^ TargetBitrate.GetHashCode()
 					^ EncodingPreset.GetHashCode()
 					^ Gop.GetHashCode()
+					^ RateControl.GetHashCode()
 					^ aa.GetHashCode()
 					^ MulticastTtl.GetHashCode());
 			}
@@ -1681,10 +1683,9 @@ namespace Garvevik.Common
 				// octets depend on the byte order of the host. MulticastAddress must be non-null
 				// and hold at least four bytes, or ToString throws.
 				int multicastAddr = BitConverter.ToInt32(this.MulticastAddress, 0);
-				// The int is reversed by HostToNetworkOrder before IPAddress reads it, so on a
-				// little-endian host the last array byte becomes the first octet. For example,
-				// bytes {200, 1, 1, 239} print as 239.1.1.200.
-				IPAddress ipStr = new IPAddress((uint)IPAddress.HostToNetworkOrder(multicastAddr));
+				// IPAddress reads the int's bytes in memory order, so the first array byte is the
+				// first octet. For example, bytes {239, 1, 1, 200} print as 239.1.1.200.
+				IPAddress ipStr = new IPAddress((uint)multicastAddr);
 
 				return string.Format(System.Globalization.CultureInfo.InvariantCulture, @"EncodingParam use capture size = {0}, frame size = {1}, target bitrate = {2}, encoding preset = {3}, Gop = {4}, multicast address = {5} and time to live = {6}",
 									 UseCaptureSize, FrameSize, TargetBitrate, EncodingPreset, Gop, ipStr.ToString(), MulticastTtl);

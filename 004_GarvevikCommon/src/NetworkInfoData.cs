@@ -44,16 +44,16 @@ namespace Garvevik.Common
 							   string ipv4Gateway,
 							   int ipv4Metric)
 		{
-			// IsDirty is cleared first, but each property setter below sets it again, so an object
-			// built by this constructor starts with IsDirty true. Settings not passed keep their
-			// declared defaults: empty strings, DHCP on, metric 0.
-			this.IsDirty = false;
+			// Each property setter below marks the object dirty, so IsDirty is cleared last and a
+			// new object starts clean. Settings not passed keep their declared defaults: empty
+			// strings, DHCP on, metric 0.
 			this.AdapterName = adapterName;
 			this.DnsName = dnsName;
 			this.IPv4Address = ipv4Address;
 			this.IPv4NetMask = ipv4NetMask;
 			this.IPv4Gateway = ipv4Gateway;
 			this.IPv4Metric = ipv4Metric;
+			this.IsDirty = false;
 		}
 
 

@@ -13,7 +13,7 @@ namespace Garvevik.Common
         {
             Value = value;
             // Success is read from Value here. Results built this way carry no low-level code.
-            IsSuccess = value == (int)ResultValue.SUCCESS;
+            IsSuccess = value == (int)ResultValue.Success;
             ReturnCode = null;
         }
 
@@ -27,14 +27,14 @@ namespace Garvevik.Common
         public bool IsSuccess { get; set; }
 
         /// <summary>
-        /// Wraps a low-level return code. Value is always LOW_LEVEL_ERROR, even when retCode is
-        /// SUCCESS, so success must be read from IsSuccess rather than Value.
+        /// Wraps a low-level return code. Value is always LowLevelError, even when retCode is
+        /// Ok, so success must be read from IsSuccess rather than Value.
         /// </summary>
         public static Result FromReturnCode(int retCode)
         {
             var newResult = new Result();
-            newResult.Value = (int)ResultValue.LOW_LEVEL_ERROR;
-            newResult.IsSuccess = retCode == (int)GarvevikTypes.ReturnCode.SUCCESS;
+            newResult.Value = (int)ResultValue.LowLevelError;
+            newResult.IsSuccess = retCode == (int)GarvevikTypes.ReturnCode.Ok;
             newResult.ReturnCode = retCode;
             return newResult;
         }
@@ -64,9 +64,9 @@ namespace Garvevik.Common
                 result2.Value == this.Value &&
                 result2.IsSuccess == this.IsSuccess)
             {
-                // ReturnCode only counts when Value is LOW_LEVEL_ERROR. Other results are equal
+                // ReturnCode only counts when Value is LowLevelError. Other results are equal
                 // whatever their ReturnCode.
-                if (result2.Value == (int)ResultValue.LOW_LEVEL_ERROR)
+                if (result2.Value == (int)ResultValue.LowLevelError)
                 {
                     return result2.ReturnCode == this.ReturnCode;
                 }
@@ -86,7 +86,7 @@ namespace Garvevik.Common
             var hashCode = this.Value.GetHashCode() ^ this.IsSuccess.GetHashCode();
 
             // Mirrors Equals so that equal results hash alike. A null ReturnCode hashes to 0.
-            if (this.Value == (int)ResultValue.LOW_LEVEL_ERROR)
+            if (this.Value == (int)ResultValue.LowLevelError)
                 hashCode ^= ReturnCode.GetHashCode();
 
             return hashCode;
@@ -94,7 +94,7 @@ namespace Garvevik.Common
 
         public override string ToString()
         {
-            if (this.Value == (int)ResultValue.LOW_LEVEL_ERROR)
+            if (this.Value == (int)ResultValue.LowLevelError)
             {
                 return "Low-level error: " + ((GarvevikTypes.ReturnCode)this.ReturnCode.Value).ToString();
             }

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 using Matrox.Utilities;
-using Garvevik.Common.GarvevikTypes;
+using static Garvevik.Common.GarvevikTypes;
 
 namespace Garvevik.Decoder.Common
 {

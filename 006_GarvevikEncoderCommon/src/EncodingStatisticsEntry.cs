@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using Matrox.Utilities;
-using Garvevik.Common.GarvevikTypes;
+using static Garvevik.Common.GarvevikTypes;
 using System.Runtime.InteropServices;
 
 namespace Garvevik.Encoder.Common

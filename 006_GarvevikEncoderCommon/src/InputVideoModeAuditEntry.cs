@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Runtime.InteropServices;
 using Matrox.Utilities;
-using Garvevik.Common.GarvevikTypes;
+using static Garvevik.Common.GarvevikTypes;
 using Garvevik.Common;
 
 namespace Garvevik.Encoder.Common

@@ -35,4 +35,11 @@ namespace Garvevik.Encoder.Common {
     AllPresent = 0x03
   }
 
+  /// <summary>
+  /// Flags that indicate whether a parameter is present in the parent structure.
+  /// </summary>
+  [Flags] public enum PresentAudioCaptureParameters : int {
+    None = 0
+  }
+
 }

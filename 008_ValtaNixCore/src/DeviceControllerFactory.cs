@@ -115,6 +115,11 @@ namespace ValtaNix.Core
                     // Create the list of devices from the remote controller
                     controller.PopulateDeviceList();
                 }
+                else
+                {
+                    // The service gave no controller: there is no instance to hand out
+                    initSucceeded = false;
+                }
 
                 DeviceControllerFactory.successfulInit = initSucceeded;
 

@@ -305,7 +305,7 @@ namespace ValtaNix.Core
             foreach (var r in this.results)
             {
                 if (sourceFilter == null || !sourceFilter.Contains(r.Source) ||
-                    (innerSourceFilter == null || (r.InnerResult != null && !innerSourceFilter.Contains(r.InnerResult.Source))))
+                    (innerSourceFilter == null || (r.InnerResult == null || !innerSourceFilter.Contains(r.InnerResult.Source))))
                 {
                     copy.Add(r);
                 }

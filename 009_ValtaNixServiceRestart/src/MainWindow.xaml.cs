@@ -50,16 +50,16 @@ namespace ValtaNix.Service.Restart {
 					}
 				}
 
-				// Status is read once on the controller and not refreshed, so after a stop this
-				// check sees the cached value; a service that was not running skips the stop and
-				// goes straight to start.
-				if (service.Status != ServiceControllerStatus.Running) {
+				// WaitForStatus refreshes Status, so after a completed stop this check sees Stopped;
+				// a stop that timed out leaves the service stopping, where Start would throw, so the
+				// start is skipped. A service that was not running skips the stop and goes straight
+				// to start.
+				if (!isTimeout && service.Status != ServiceControllerStatus.Running) {
 					service.Start();
 					try {
 						service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
 					} catch (System.ServiceProcess.TimeoutException) {
-						// isTimeout carries over from the stop wait, so a stop timeout also
-						// reports the start as failed.
+						// A start that does not reach Running in time is reported as failed.
 						isTimeout = true;
 					}
 
