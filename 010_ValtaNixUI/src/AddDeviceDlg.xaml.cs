@@ -121,7 +121,7 @@ namespace ValtaNix.UI
                     {
                         // Deleted devices are skipped, so their address can be added again. Equals
                         // compares address values.
-                        if (device.Accessibility != DeviceAccessibility.Deleted && device.IPAddress.Equals(ipAddress))
+                        if (device.Accessibility != DeviceAccessibility.Removed && device.IPAddress.Equals(ipAddress))
                         {
                             e.IsValid = false;
                             e.ErrorType = ErrorType.Critical;

@@ -29,13 +29,13 @@ namespace ValtaNix.UI
 
             switch (enumValue)
             {
-                case ValtaNix.Core.AudioBitrate.At96Kbps:
+                case ValtaNix.Core.AudioBitrate.At96K:
                     return BitRate96Text;
-                case ValtaNix.Core.AudioBitrate.At128Kbps:
+                case ValtaNix.Core.AudioBitrate.At128K:
                     return BitRate128Text;
-                case ValtaNix.Core.AudioBitrate.At192Kbps:
+                case ValtaNix.Core.AudioBitrate.At192K:
                     return BitRate192Text;
-                case ValtaNix.Core.AudioBitrate.At256Kbps:
+                case ValtaNix.Core.AudioBitrate.At256K:
                     return BitRate256Text;
                 default:
                     // Any value not listed is shown as the 96 kbps text. This matches ConvertBack,
@@ -58,19 +58,19 @@ namespace ValtaNix.UI
             // text, the first matching branch wins.
             if (text == BitRate128Text)
             {
-                return ValtaNix.Core.AudioBitrate.At128Kbps;
+                return ValtaNix.Core.AudioBitrate.At128K;
             }
             else if (text == BitRate192Text)
             {
-                return ValtaNix.Core.AudioBitrate.At192Kbps;
+                return ValtaNix.Core.AudioBitrate.At192K;
             }
             else if (text == BitRate256Text)
             {
-                return ValtaNix.Core.AudioBitrate.At256Kbps;
+                return ValtaNix.Core.AudioBitrate.At256K;
             }
             else
             {
-                return ValtaNix.Core.AudioBitrate.At96Kbps;
+                return ValtaNix.Core.AudioBitrate.At96K;
             }
         }
 

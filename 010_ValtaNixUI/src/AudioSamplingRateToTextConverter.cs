@@ -11,9 +11,9 @@ namespace ValtaNix.UI
     [ValueConversion(typeof(ValtaNix.Core.AudioSamplingRate), typeof(string))]
     internal class AudioSamplingRateToTextConverter : IValueConverter
     {
-        private static readonly string Sampling32kHzText = App.LoadString("AudioSamplingRate.At32000Hz");
-        private static readonly string Sampling44kHzText = App.LoadString("AudioSamplingRate.At44100Hz");
-        private static readonly string Sampling48kHzText = App.LoadString("AudioSamplingRate.At48000Hz");
+        private static readonly string Sampling32kHzText = App.LoadString("AudioSamplingRate.At32000HZ");
+        private static readonly string Sampling44kHzText = App.LoadString("AudioSamplingRate.At44100HZ");
+        private static readonly string Sampling48kHzText = App.LoadString("AudioSamplingRate.At48000HZ");
 
         #region IValueConverter Members
 
@@ -28,9 +28,9 @@ namespace ValtaNix.UI
 
             switch (enumValue)
             {
-                case ValtaNix.Core.AudioSamplingRate.At48000Hz:
+                case ValtaNix.Core.AudioSamplingRate.At48000HZ:
                     return Sampling48kHzText;
-                case ValtaNix.Core.AudioSamplingRate.At44100Hz:
+                case ValtaNix.Core.AudioSamplingRate.At44100HZ:
                     return Sampling44kHzText;
                 default:
                     // Values other than 48000 and 44100 Hz, including undefined ones, are shown as
@@ -51,15 +51,15 @@ namespace ValtaNix.UI
             var text = value as string;
             if (text == Sampling44kHzText)
             {
-                return ValtaNix.Core.AudioSamplingRate.At44100Hz;
+                return ValtaNix.Core.AudioSamplingRate.At44100HZ;
             }
             else if (text == Sampling48kHzText)
             {
-                return ValtaNix.Core.AudioSamplingRate.At48000Hz;
+                return ValtaNix.Core.AudioSamplingRate.At48000HZ;
             }
             else
             {
-                return ValtaNix.Core.AudioSamplingRate.At32000Hz;
+                return ValtaNix.Core.AudioSamplingRate.At32000HZ;
             }
         }
 

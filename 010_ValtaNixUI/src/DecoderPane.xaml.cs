@@ -249,7 +249,7 @@ namespace ValtaNix.UI
             DecoderSettingsData uiDecoderDevice = editableSettings.UiWorkingSettings.CoreDeviceSettings as DecoderSettingsData;
             // The Play action is set on the working copy's core settings, so InternalApply clones
             // it together with the user's pending edits.
-            uiDecoderDevice.ActionByStreamId[DecodeStreamId.V0] = StreamAction.Play;
+            uiDecoderDevice.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Start;
             this.InternalApply();
             SplashScreenControl.Close();
 
@@ -275,7 +275,7 @@ namespace ValtaNix.UI
 			// rather than depending actually on the current synced setting's content
 			// and we don't want the working copy the user is building to change.
             DecoderSettingsData settings = ((DeviceSettingsData)decoder.UiDecoderSettings.CoreDecoderSettings).DeepClone() as DecoderSettingsData;
-			settings.ActionByStreamId[DecodeStreamId.V0] = StreamAction.Stop;
+			settings.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Stop;
 
 			ResultCollection results = decoder.Apply(settings);
             

@@ -249,7 +249,7 @@ namespace ValtaNix.UI
             // with any edited values.
             var editorSettingsData = this.editableSettings.UiWorkingSettings.CoreDeviceSettings as ValtaNix.Core.EncoderSettingsData;
 
-            editorSettingsData.Action = ValtaNix.Core.StreamAction.Starting;
+            editorSettingsData.Action = ValtaNix.Core.StreamAction.Start;
 
             this.InternalApply();
 
@@ -270,7 +270,7 @@ namespace ValtaNix.UI
             // are not sent.
             var updatedSettings = this.encoder.UiEncoderSettings.CoreEncoderSettings.DeepClone() as ValtaNix.Core.EncoderSettingsData;
 
-            updatedSettings.Action = ValtaNix.Core.StreamAction.Stopping;
+            updatedSettings.Action = ValtaNix.Core.StreamAction.Stop;
 
             var stopResults = this.encoder.Apply(updatedSettings, editableSettings.UiExtraData.ExtraData);
             var setResult = stopResults.Filter(ValtaNix.Core.ResultSource.Stop);
@@ -357,7 +357,7 @@ namespace ValtaNix.UI
                 SplashScreenControl.Close();
                 UIHelper.ShowMessage(App.LoadString("DialogErrorTitle"), App.LoadString("ApplyFailed"), App.LoadString("IPInUse"), UIHelper.ImageSourceError, this);
 
-                return new ValtaNix.Core.ResultCollection(new ValtaNix.Core.Result(ValtaNix.Core.ResultValue.Failed, ValtaNix.Core.ResultSource.ApplyPass1ValidationError));
+                return new ValtaNix.Core.ResultCollection(new ValtaNix.Core.Result(ValtaNix.Core.ResultValue.Fail, ValtaNix.Core.ResultSource.ApplyPass1ValidationError));
             }
             #endregion
 
@@ -369,7 +369,7 @@ namespace ValtaNix.UI
             // device does not start streaming at once.
             if (editableSettingsData.Recording.Enable && editableSettingsData.Recording.IsDelayed && !this.encoder.UiEncoderInfo.DelayedRecordingInProgress)
             {
-                editableSettingsData.Action = ValtaNix.Core.StreamAction.Stopping;
+                editableSettingsData.Action = ValtaNix.Core.StreamAction.Stop;
             }
 
             // Set a flag so the UI layer will not modify some properties within the settings object

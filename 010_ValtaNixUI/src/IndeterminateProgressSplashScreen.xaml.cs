@@ -6,9 +6,11 @@ using DevExpress.Xpf.Core;
 
 namespace ValtaNix.UI {
     public partial class IndeterminateProgressSplashScreen : Window, ISplashScreen {
+        private Storyboard board;
 
         public IndeterminateProgressSplashScreen() {
             InitializeComponent();
+            board = (Storyboard)FindResource("board");
             // The fade-out storyboard closes the window when it finishes, so closing waits for the
             // fade.
             board.Completed += OnAnimationCompleted;

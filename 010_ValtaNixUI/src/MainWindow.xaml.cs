@@ -274,9 +274,9 @@ namespace ValtaNix.UI
             IEnumerable<UIDevice> accessibleDevices;
             lock (model.SyncLockDevices)
             {
-                // Devices with the Encoder or Unknown role are the ones passed to the dialog.
+                // Devices with the Administrator or Undefined role are the ones passed to the dialog.
                 // NoAccessibleDevice is computed across all devices, not only the selected ones.
-                selectedDevices = this.model.Devices.Where(d => (d.Selected && (d.UserRole == UserRole.Encoder || d.UserRole == UserRole.Unknown)));
+                selectedDevices = this.model.Devices.Where(d => (d.Selected && (d.UserRole == UserRole.Administrator || d.UserRole == UserRole.Undefined)));
                 accessibleDevices = this.model.Devices.Where(d => (d.Accessibility == DeviceAccessibility.Accessible));
             }
             var dlg = new UpdatePasswordWindow
@@ -511,12 +511,12 @@ namespace ValtaNix.UI
 
         private void OpenDetailsForMultipleDevices(IEnumerable<UIDevice> devices)
         {
-            // Only accessible decoders whose role is Admin or NonAdmin are shown. If none qualify,
+            // Only accessible decoders whose role is Administrator or Installator are shown. If none qualify,
             // no window opens.
             var selectedDevices = devices.Where(d =>
                 (d.Accessibility == DeviceAccessibility.Accessible)
                 && (d.GetType() == typeof(UIDecoder))
-                && (d.UserRole == UserRole.Admin || d.UserRole == UserRole.NonAdmin)
+                && (d.UserRole == UserRole.Administrator || d.UserRole == UserRole.Installator)
                 );
             var selectedDecoders = new List<UIDecoder>();
             foreach (UIDevice d in selectedDevices)

@@ -20,7 +20,7 @@ namespace ValtaNix.UI
 
             switch (setting)
             {
-            case NetworkLinkConfiguration.AutoSelect:
+            case NetworkLinkConfiguration.Automatic:
                 return AutoText;
             case NetworkLinkConfiguration.FullDuplex10Mbps:
                 // The resource keys name 100 Mbps while the enum members name 10 Mbps; the
@@ -48,7 +48,7 @@ namespace ValtaNix.UI
             if (setting == FullText)
                 return NetworkLinkConfiguration.FullDuplex10Mbps;
             
-            return NetworkLinkConfiguration.AutoSelect;
+            return NetworkLinkConfiguration.Automatic;
         }
 
         static readonly string AutoText = App.LoadString("NetworkSettings.Automatic");

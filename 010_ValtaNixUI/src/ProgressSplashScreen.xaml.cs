@@ -6,9 +6,11 @@ using DevExpress.Xpf.Core;
 
 namespace ValtaNix.UI {
     public partial class ProgressSplashScreen : Window, ISplashScreen {
+        private Storyboard board;
 
         public ProgressSplashScreen() {
             InitializeComponent();
+            board = (Storyboard)FindResource("board");
             // The window closes only after the fade-out storyboard completes.
             board.Completed += OnAnimationCompleted;
         }

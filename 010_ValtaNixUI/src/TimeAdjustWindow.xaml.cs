@@ -26,7 +26,7 @@ namespace ValtaNix.UI
             if (result.IsFailurePresent())
             {
                 var errorMessage = "ErrorOnSomeDevices";
-                UIHelper.ShowMessage(App.LoadString("DialogErrorTitle"), App.LoadString(errorMessage), imageSource: UIHelper.ImageSourceError, owner: this);
+                UIHelper.ShowMessage(App.LoadString("DialogErrorTitle"), App.LoadString(errorMessage), details: null, imageSource: UIHelper.ImageSourceError, owner: this);
             }
         }
 

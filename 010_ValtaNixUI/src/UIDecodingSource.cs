@@ -1,4 +1,4 @@
-using ValtaNix.Core.Encoders;
+using ValtaNix.Core;
 using System;
 using System.Text;
 using System.Windows;

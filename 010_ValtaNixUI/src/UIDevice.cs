@@ -19,9 +19,9 @@ namespace ValtaNix.UI
             SerialNumber = device.DeviceInfo.SerialNumber;
             Accessibility = device.Accessibility;
             IPAddress = device.Address;
-            // Starts as NotRegistered for every device, whatever the device reports. A derived
+            // Starts as Undefined for every device, whatever the device reports. A derived
             // type or caller has to set the real role.
-            UserRole = UserRole.NotRegistered;
+            UserRole = UserRole.Undefined;
         }
 
 

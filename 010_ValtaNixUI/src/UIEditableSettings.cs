@@ -240,7 +240,7 @@ namespace ValtaNix.UI
             
             this.coreMasterSettings = masterSettings.DeepClone() as DeviceSettingsData;
 
-            if (this.UiWorkingSettings.UIDevice.UserRole == UserRole.Master)
+            if (this.UiWorkingSettings.UIDevice.UserRole == UserRole.Observer)
             {
                 // At current design Master do not editable, thus master settings should map directly to working settings.
                 this.coreOriginalWorkingSettings = masterSettings.DeepClone() as DeviceSettingsData;

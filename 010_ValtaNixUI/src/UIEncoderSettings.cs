@@ -44,10 +44,10 @@ namespace ValtaNix.UI
         { get { return new AudioInPort[] { AudioInPort.Hdmi, AudioInPort.Analog, AudioInPort.None }; } }
 
         public static AudioSamplingRate[] SupportedAudioSamplingRates
-        { get { return new AudioSamplingRate[] { AudioSamplingRate.SR48, AudioSamplingRate.SR44, AudioSamplingRate.SR32 }; } }
+        { get { return new AudioSamplingRate[] { AudioSamplingRate.At48000HZ, AudioSamplingRate.At44100HZ, AudioSamplingRate.At32000HZ }; } }
 
         public static AudioBitrate[] SupportedAudioEncodingBitRates
-        { get { return new AudioBitrate[] { AudioBitrate.KBPS64, AudioBitrate.KBPS96, AudioBitrate.KBPS128, AudioBitrate.KBPS256 }; } }
+        { get { return new AudioBitrate[] { AudioBitrate.At192K, AudioBitrate.At96K, AudioBitrate.At128K, AudioBitrate.At256K }; } }
         #endregion
 
         #region DerivedClass properties
@@ -83,7 +83,7 @@ namespace ValtaNix.UI
         public static readonly DependencyProperty CaptureAudioBitrateProperty =
           DependencyProperty.Register("CaptureAudioBitrate",
           typeof(AudioBitrate), typeof(UIEncoderSettings),
-          new PropertyMetadata(AudioBitrate.KBPS96, OnCaptureAudioBitrateChanged));
+          new PropertyMetadata(AudioBitrate.At96K, OnCaptureAudioBitrateChanged));
         /// <summary>
         /// Get OR Set Capture video input audio bitrate Available settings are located in UIEncoderSettings.SupportedAudioEncodingBitRates
         /// </summary>
@@ -97,7 +97,7 @@ namespace ValtaNix.UI
         public static readonly DependencyProperty CaptureAudioSamplingRateProperty =
             DependencyProperty.Register("CaptureAudioSamplingRate",
             typeof(AudioSamplingRate), typeof(UIEncoderSettings),
-            new PropertyMetadata(AudioSamplingRate.SR44, OnCaptureAudioSamplingRateChanged));
+            new PropertyMetadata(AudioSamplingRate.At44100HZ, OnCaptureAudioSamplingRateChanged));
         /// <summary>
         /// Get OR Set Capture video input audio sampling rate Available settings are located in UIEncoderSettings.SupportedAudioSamplingRates
         /// </summary>
@@ -111,7 +111,7 @@ namespace ValtaNix.UI
         public static readonly DependencyProperty CaptureHdmiVideoInFpsDividerProperty =
             DependencyProperty.Register("CaptureHdmiVideoInFpsDivider",
             typeof(CaptureFpsDivider), typeof(UIEncoderSettings),
-            new PropertyMetadata(CaptureFpsDivider.Divide_By1, OnCaptureHdmiVideoInFpsDividerChanged));
+            new PropertyMetadata(CaptureFpsDivider.By1, OnCaptureHdmiVideoInFpsDividerChanged));
         /// <summary>
         /// Get OR Set Capture video input frames per second divider. Determines how many frames should be captured from the video input.
         /// </summary>
@@ -580,7 +580,7 @@ namespace ValtaNix.UI
         public static readonly DependencyProperty ActionProperty =
           DependencyProperty.Register("Action",
           typeof(StreamAction), typeof(UIEncoderSettings),
-          new PropertyMetadata(StreamAction.Play, OnActionChanged));
+          new PropertyMetadata(StreamAction.Start, OnActionChanged));
         /// <summary>
         /// Get OR Set the current stream action for a device
         /// </summary>
@@ -1292,7 +1292,7 @@ namespace ValtaNix.UI
             if (settings.internalUpdate == false && settings.UseLegacyRS232Settings == false)
             {
                 var value = (int)e.NewValue;
-                settings.CoreDeviceSettings.RS232Settings.TcpPort = value;
+                settings.CoreEncoderSettings.RS232Settings.TcpPort = value;
                 settings.SignalSettingsChangedEvent();
             }
         }

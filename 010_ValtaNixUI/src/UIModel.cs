@@ -271,7 +271,7 @@ namespace ValtaNix.UI
                                 // empty, is rejected, or gives just Observer or None rights.
                                 if (localCurrentPassword.Length == 0 ||
                                     !this.DeviceController.GetUserRoleOnDevice(coreDevice, "admin", localCurrentPassword, out roleOnDevice).IsSuccess ||
-                                    roleOnDevice == UserRole.Observer || roleOnDevice == UserRole.None)
+                                    roleOnDevice == UserRole.Observer || roleOnDevice == UserRole.Guest)
                                 {
                                     if (tryDefaultPassword)
                                     {
@@ -311,8 +311,8 @@ namespace ValtaNix.UI
                         break;
                     // Devices that cannot be contacted are not tried; each one only sets
                     // Unavailable in the combined result.
-                    case DeviceAccessibility.DefectiveFirmware:
-                    case DeviceAccessibility.Unreachable:
+                    case DeviceAccessibility.FoundByUpnp:
+                    case DeviceAccessibility.Lost:
                         resultsForAllDevices |= PasswordChangeResults.Unavailable;
                         break;
                 }
@@ -487,7 +487,7 @@ namespace ValtaNix.UI
 
             #region Access
 
-            if (changes.HasFlag(DeviceChanges.Connectivity))
+            if (changes.HasFlag(DeviceChanges.Accessibility))
             {
                 // Only DefectiveFirmware and Accessible update the shown address; an unreachable
                 // device keeps its last known address.
@@ -495,7 +495,7 @@ namespace ValtaNix.UI
 
                 switch (device.Accessibility)
                 {
-                    case DeviceAccessibility.DefectiveFirmware:
+                    case DeviceAccessibility.FoundByUpnp:
                         device.IPAddress = e.Device.Address;
                         break;
                     case DeviceAccessibility.Accessible:
@@ -503,7 +503,7 @@ namespace ValtaNix.UI
 
                         // When the same event also carries the UserRole flag, the refresh below
                         // handles it, so the role is refreshed only once.
-                        if ((changes & DeviceChanges.UserRole) == 0)
+                        if ((changes & DeviceChanges.UserAccount) == 0)
                         {
                             Task.Factory.StartNew(() => { this.UpdateUserRoleForDevice(device); });
                         }
@@ -515,7 +515,7 @@ namespace ValtaNix.UI
                 UIEncoder encoder = device as UIEncoder;
                 if (encoder != null)
                 {
-                    if (encoder.Accessibility == DeviceAccessibility.Unreachable)
+                    if (encoder.Accessibility == DeviceAccessibility.Lost)
                     {
                         this.RemoveDecodingSource(encoder);
                     }
@@ -527,7 +527,7 @@ namespace ValtaNix.UI
                 else
                 {
                     var decoder = device as UIDecoder;
-                    if (decoder.Accessibility == DeviceAccessibility.Unreachable)
+                    if (decoder.Accessibility == DeviceAccessibility.Lost)
                     {
                         this.RemoveAvailableDecoderTarget(decoder);
                     }
@@ -538,7 +538,7 @@ namespace ValtaNix.UI
                 }
             }
 
-            if (changes.HasFlag(DeviceChanges.UserRole))
+            if (changes.HasFlag(DeviceChanges.UserAccount))
             {
                 Task.Factory.StartNew(() => { this.UpdateUserRoleForDevice(device); });
             }
@@ -552,7 +552,7 @@ namespace ValtaNix.UI
 
             #region Info
 
-            if (changes.HasFlag(DeviceChanges.Info))
+            if (changes.HasFlag(DeviceChanges.Information))
             {
                 // Works on a deep clone so later changes to the core device do not alter the
                 // values being copied.
@@ -603,8 +603,8 @@ namespace ValtaNix.UI
                     // state it is reset to the default mode.
                     if (decoder.UiDecoderInfo.State == DecoderState.Decoding)
                     {
-                        decoder.UiDecoderInfo.DecodingStreamVideoMode = new VideoMode(garvevikDecoderData.InfoByStreamId[DecodeStreamId.Id0].Information.FrameSize,
-                            garvevikDecoderData.InfoByStreamId[DecodeStreamId.Id0].Information.FrameRate, false);
+                        decoder.UiDecoderInfo.DecodingStreamVideoMode = new VideoMode(garvevikDecoderData.InfoByStreamId[DecodeStreamId.Stream1].Information.FrameSize,
+                            garvevikDecoderData.InfoByStreamId[DecodeStreamId.Stream1].Information.FrameRate, false);
                     }
                     else
                     {
@@ -718,8 +718,8 @@ namespace ValtaNix.UI
 
                         if (garvevikDecoderStat != null && 
                             garvevikDecoderStat.StatisticsByStreamId != null &&
-                            garvevikDecoderStat.StatisticsByStreamId.ContainsKey(DecodeStreamId.Id0) &&
-                            garvevikDecoderStat.StatisticsByStreamId[DecodeStreamId.Id0].CurrentState == DecoderState.Decoding)
+                            garvevikDecoderStat.StatisticsByStreamId.ContainsKey(DecodeStreamId.Stream1) &&
+                            garvevikDecoderStat.StatisticsByStreamId[DecodeStreamId.Stream1].CurrentState == DecoderState.Decoding)
                         {
                             decoder.UiDecoderStatistics.AddStatistics(garvevikDecoderStat.StatisticsByStreamId);
                         }
@@ -751,7 +751,7 @@ namespace ValtaNix.UI
 
             #region File upload
 
-            if (changes.HasFlag(DeviceChanges.FileUpload))
+            if (changes.HasFlag(DeviceChanges.UploadProgress))
             {
                 if (DecoderFileUploadUpdated != null)
                 {
@@ -783,7 +783,7 @@ namespace ValtaNix.UI
                 return;
             }
             // The address is read but no further action is taken.
-            string address = e.Address;
+            string address = e.Address.ToString();
         }
 
         /// <summary>
@@ -1303,7 +1303,7 @@ namespace ValtaNix.UI
         /// </summary>
         private UserRole UpdateUserRoleForDevice(UIDevice device)
         {
-            UserRole roleOnDevice = UserRole.None;
+            UserRole roleOnDevice = UserRole.Guest;
             using (var userCredentials = UserPersistedInfo.Load())
             {
                 if (userCredentials != null)

@@ -619,10 +619,10 @@ namespace ValtaNix.UI
 			foreach (UIFailsafeUpdateItem item in UpdateItems)
 			{
 				UIDecoder d = item.Decoder;
-				// Counts only locked units on which the current role is Service or User.
-				if (d.Accessibility == DeviceAccessibility.Locked)
+				// Counts only accessible units on which the current role is Administrator or Installator.
+				if (d.Accessibility == DeviceAccessibility.Accessible)
 				{
-					if ((d.UserRole == UserRole.Service) || (d.UserRole == UserRole.User))
+					if ((d.UserRole == UserRole.Administrator) || (d.UserRole == UserRole.Installator))
 					{
 						editableDevices += 1;
 					}

@@ -10,7 +10,7 @@ namespace ValtaNix.UI
     class UIVideoCaptureParameters : DependencyObject
     {
         static public readonly DependencyProperty IsDirtyProperty = DependencyProperty.Register("IsDirty", typeof(bool), typeof(UIVideoCaptureParameters));
-        static public readonly DependencyProperty FpsDivProperty = DependencyProperty.Register("FpsDiv", typeof(GarvevikTypes.CaptureFpsDiv), typeof(UIVideoCaptureParameters), new PropertyMetadata(GarvevikTypes.CaptureFpsDiv.CAPTURE_FPS_DIV1, OnFpsDivChanged));
+        static public readonly DependencyProperty FpsDivProperty = DependencyProperty.Register("FpsDiv", typeof(GarvevikTypes.CaptureFpsDiv), typeof(UIVideoCaptureParameters), new PropertyMetadata(GarvevikTypes.CaptureFpsDiv.Div1, OnFpsDivChanged));
 
         private VideoCaptureParameters workingParams;
         private bool internalUpdate = false;

@@ -33,6 +33,11 @@ namespace DevExpress.Xpf.Editors
 
         public object Value { get; private set; }
 
+        /// <summary>
+        /// The editor whose value is validated.
+        /// </summary>
+        public object Source { get; set; }
+
         public bool IsValid { get; set; }
 
         public ErrorType ErrorType { get; set; }
@@ -151,6 +156,7 @@ namespace DevExpress.Xpf.Editors
         private bool Check(object value, bool parsed)
         {
             var e = new ValidationEventArgs(value);
+            e.Source = this.editor;
             if (this.Validate != null)
             {
                 this.Validate(this.editor, e);
