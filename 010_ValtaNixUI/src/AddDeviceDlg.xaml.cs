@@ -44,12 +44,15 @@ namespace ValtaNix.UI
         }
 
         /// <summary>
-        /// Expects the text to hold a valid address; Parse throws otherwise. Address is set only
-        /// when the check succeeds, so after Cancel the dialog closes with Address still null.
+        /// Text that the validator rejects, or that is no address, adds nothing and keeps the
+        /// dialog open. Address is set only when the check succeeds, so after Cancel the dialog
+        /// closes with Address still null.
         /// </summary>
         private void ButtonAdd_Click(object sender, RoutedEventArgs e)
         {
-            IPAddress target = IPAddress.Parse(textEditAddress.Text);
+            IPAddress target;
+            if (!textEditAddress.DoValidate() || !IPAddress.TryParse(textEditAddress.Text, out target))
+                return;
 
             bool addressInUse;
             bool retry;

@@ -500,7 +500,8 @@ namespace ValtaNix.UI
 
         private void OnHdmiInVideoModeChanged(object sender, EventArgs e)
         {
-            var encoder = sender as UIEncoder;
+            // The sender is the encoder's info object, not the encoder.
+            var encoder = this.encoder;
 
             if (encoder != null)
             {

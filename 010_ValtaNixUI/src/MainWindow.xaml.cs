@@ -489,19 +489,19 @@ namespace ValtaNix.UI
             }
             // Only the list of the clicked device's type is walked, so a range never crosses
             // between encoders and decoders. The order used is the control's item order, which is
-            // the on-screen order.
+            // the on-screen order. An anchor that is not in that list (of the other type, or
+            // removed) leaves the clicked tile alone as the range.
+            UIDevice anchor = flowLayout.ItemsSource.Cast<object>().Contains(this.selectionRangeDeviceMarker) ? this.selectionRangeDeviceMarker : device;
             foreach (object o in flowLayout.ItemsSource)
             {
                 var d = o as UIDevice;
                 // A tile counts as an end of the range if it is the anchor or the clicked tile.
                 // Everything from the first end through the second is selected. For example, with
                 // items A B C D E, anchor B and clicked D, the count goes 1 at B, stays 1 at C and
-                // becomes 2 at D, so B, C and D are selected and E is not.
-                bool isMarker = (d == this.selectionRangeDeviceMarker) || (d == device);
-                if (isMarker)
-                {
-                    markerCount++;
-                }
+                // becomes 2 at D, so B, C and D are selected and E is not. A tile that is both ends
+                // counts twice, so a Shift click on the anchor selects that tile alone.
+                bool isMarker = (d == anchor) || (d == device);
+                markerCount += (d == anchor ? 1 : 0) + (d == device ? 1 : 0);
                 if (isMarker || markerCount == 1)
                 {
                     d.Selected = true;

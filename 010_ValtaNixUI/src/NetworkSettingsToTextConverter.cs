@@ -23,8 +23,6 @@ namespace ValtaNix.UI
             case NetworkLinkConfiguration.Automatic:
                 return AutoText;
             case NetworkLinkConfiguration.FullDuplex10Mbps:
-                // The resource keys name 100 Mbps while the enum members name 10 Mbps; the
-                // displayed text comes from the resource.
                 return FullText;
             case NetworkLinkConfiguration.HalfDuplex10Mbps:
                 return HalfText;
@@ -42,7 +40,7 @@ namespace ValtaNix.UI
             string setting = value as string;
 
             // Uses string equality by value; any text other than the two fixed settings gives
-            // AutoSelect.
+            // Automatic.
             if (setting == HalfText)
                 return NetworkLinkConfiguration.HalfDuplex10Mbps;
             if (setting == FullText)
@@ -52,7 +50,7 @@ namespace ValtaNix.UI
         }
 
         static readonly string AutoText = App.LoadString("NetworkSettings.Automatic");
-        static readonly string FullText = App.LoadString("NetworkSettings.At100MbpsFullDuplex");
-        static readonly string HalfText = App.LoadString("NetworkSettings.At100MbpsHalfDuplex");
+        static readonly string FullText = App.LoadString("NetworkSettings.At10MbpsFullDuplex");
+        static readonly string HalfText = App.LoadString("NetworkSettings.At10MbpsHalfDuplex");
     }
 }

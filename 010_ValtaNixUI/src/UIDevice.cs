@@ -25,7 +25,7 @@ namespace ValtaNix.UI
         }
 
 
-        public static readonly DependencyProperty SerialNumberProperty = DependencyProperty.Register("SerialNumber", typeof(string), typeof(UIDeviceInfo));
+        public static readonly DependencyProperty SerialNumberProperty = DependencyProperty.Register("SerialNumber", typeof(string), typeof(UIDevice));
         public string SerialNumber
         {
             get { return (string)GetValue(SerialNumberProperty); }

@@ -29,6 +29,14 @@ namespace ValtaNix.UI
             DependencyProperty.Register("Ipv4SubnetMask", typeof(string), typeof(UIDeviceSettings),
             new PropertyMetadata(string.Empty, OnIpv4SubnetMaskChanged));
 
+        public static readonly DependencyProperty Ipv4GatewayProperty =
+            DependencyProperty.Register("Ipv4Gateway", typeof(string), typeof(UIDeviceSettings),
+            new PropertyMetadata(string.Empty, OnIpv4GatewayChanged));
+
+        public static readonly DependencyProperty NetworkLinkConfigurationProperty =
+            DependencyProperty.Register("NetworkLinkConfiguration", typeof(NetworkLinkConfiguration), typeof(UIDeviceSettings),
+            new PropertyMetadata(NetworkLinkConfiguration.Automatic, OnNetworkLinkConfigurationChanged));
+
         /// <summary>
         /// While true, change callbacks neither write to the core settings nor signal a change.
         /// </summary>
@@ -86,6 +94,18 @@ namespace ValtaNix.UI
             set { SetValue(Ipv4SubnetMaskProperty, value); }
         }
 
+        public string Ipv4Gateway
+        {
+            get { return (string)GetValue(Ipv4GatewayProperty); }
+            set { SetValue(Ipv4GatewayProperty, value); }
+        }
+
+        public NetworkLinkConfiguration NetworkLinkConfiguration
+        {
+            get { return (NetworkLinkConfiguration)GetValue(NetworkLinkConfigurationProperty); }
+            set { SetValue(NetworkLinkConfigurationProperty, value); }
+        }
+
         /// <summary>
         /// Gets the configuration of the first network adapter, which is the one shown.
         /// </summary>
@@ -124,6 +144,8 @@ namespace ValtaNix.UI
                 UseStaticIp = !network.UseDhcp;
                 Ipv4Address = network.Ipv4Address;
                 Ipv4SubnetMask = network.Ipv4NetMask;
+                Ipv4Gateway = network.Ipv4Gateway;
+                NetworkLinkConfiguration = network.NetworkLinkConfiguration;
             }
 
             internalUpdate = false;
@@ -165,6 +187,26 @@ namespace ValtaNix.UI
             if (settings.internalUpdate == false && settings.FirstNetworkData != null)
             {
                 settings.FirstNetworkData.Ipv4NetMask = (string)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnIpv4GatewayChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false && settings.FirstNetworkData != null)
+            {
+                settings.FirstNetworkData.Ipv4Gateway = (string)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnNetworkLinkConfigurationChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false && settings.FirstNetworkData != null)
+            {
+                settings.FirstNetworkData.NetworkLinkConfiguration = (NetworkLinkConfiguration)e.NewValue;
                 settings.SignalSettingsChangedEvent();
             }
         }

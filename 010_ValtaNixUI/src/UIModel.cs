@@ -1125,14 +1125,13 @@ namespace ValtaNix.UI
                     {
                         modifiedSettings |= PossibleDeviceSettings.Encoder_Encoding;
                     }
-                    // A null EDID on only one side counts as a change; the else branch runs only
-                    // when both are null or both are present.
+                    // A null EDID on only one side counts as a change; two null EDIDs are equal.
                     if ((newEncoderSettings.HdmiInEdid == null && currentEncoderSettings.HdmiInEdid != null) ||
                                 (newEncoderSettings.HdmiInEdid != null && currentEncoderSettings.HdmiInEdid == null))
                     {
                         modifiedSettings |= PossibleDeviceSettings.Encoder_HdmiInEdid;
                     }
-                    else if (!newEncoderSettings.HdmiInEdid.SequenceEqual(currentEncoderSettings.HdmiInEdid))
+                    else if (newEncoderSettings.HdmiInEdid != null && !newEncoderSettings.HdmiInEdid.SequenceEqual(currentEncoderSettings.HdmiInEdid))
                     {
                         modifiedSettings |= PossibleDeviceSettings.Encoder_HdmiInEdid;
                     }

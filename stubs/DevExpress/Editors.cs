@@ -96,6 +96,12 @@ namespace DevExpress.Xpf.Editors
 
         internal ValidateEventHandler Validate;
 
+        /// <summary>
+        /// The type a parsed value is converted to before it is validated and posted; null keeps
+        /// the editor's own type (decimal for SpinEdit, double for TrackBarEdit).
+        /// </summary>
+        internal Type EditValueType;
+
         internal static DependencyProperty RegisterEditValue(Type owner)
         {
             return DependencyProperty.Register("EditValue", typeof(object), owner,
@@ -118,6 +124,18 @@ namespace DevExpress.Xpf.Editors
         {
             object value;
             bool parsed = this.read(out value);
+            if (parsed && value != null && this.EditValueType != null)
+            {
+                try
+                {
+                    value = Convert.ChangeType(value, this.EditValueType, CultureInfo.CurrentCulture);
+                }
+                catch (Exception ex) when (ex is InvalidCastException || ex is FormatException || ex is OverflowException)
+                {
+                    parsed = false;
+                }
+            }
+
             bool valid = this.Check(value, parsed);
             if (valid)
             {
@@ -219,6 +237,15 @@ namespace DevExpress.Xpf.Editors
         {
             get { return this.GetValue(EditValueProperty); }
             set { this.SetValue(EditValueProperty, value); }
+        }
+
+        /// <summary>
+        /// The type of the posted EditValue, e.g. Int32 for a SpinEdit bound to an int.
+        /// </summary>
+        public Type EditValueType
+        {
+            get { return this.core.EditValueType; }
+            set { this.core.EditValueType = value; }
         }
 
         /// <summary>
@@ -576,6 +603,15 @@ namespace DevExpress.Xpf.Editors
         public bool DoValidate()
         {
             return this.core.DoValidate();
+        }
+
+        /// <summary>
+        /// The type of the posted EditValue, e.g. Int32 for a track bar bound to an int.
+        /// </summary>
+        public Type EditValueType
+        {
+            get { return this.core.EditValueType; }
+            set { this.core.EditValueType = value; }
         }
 
         protected override void OnValueChanged(double oldValue, double newValue)
