@@ -4,7 +4,6 @@ using System.Net;
 using System.Runtime.Serialization;
 using System.Threading;
 using log4net;
-using Garvevik.Logging;
 using Garvevik.Types;
 using Garvevik.WebServiceModel;
 using Matrox.Utilities;
@@ -43,7 +42,7 @@ namespace ValtaNix.Service
                     // Location is decided once per address; a later address change builds a new
                     // ContactInfo instead of updating this one.
                     Location = address.IsInSameSubnet(IPAddressHelper.LocalIP) ?
-                        DeviceLocation.Local : DeviceLocation.Remote;
+                        DeviceLocation.WithinSameSubnet : DeviceLocation.InDifferentSubnet;
                     Uri = "https://" + address.ToString();
                 }
                 else
@@ -120,6 +119,11 @@ namespace ValtaNix.Service
         /// </summary>
         public static event EventHandler<ContextRetrievalEventArgs> ContextRetrieved;
 
+        /// <summary>
+        /// Raised, like ContextRetrieved, each time a GET(Context) request fails.
+        /// </summary>
+        public static event EventHandler<EventArgs> ContactFailed;
+
 
         /// <summary>
         /// Get location of this target from calculated value.
@@ -164,7 +168,7 @@ namespace ValtaNix.Service
                 {
                     // Only a different address is queued; it replaces any earlier pending one and
                     // takes effect at the next timer tick.
-                    if (contactInfo.Address != value)
+                    if (!Equals(contactInfo.Address, value))
                     {
                         nextContactInfo = new ContactInfo(value);
                     }
@@ -402,6 +406,12 @@ namespace ValtaNix.Service
                 }
                 Log.WarnFormat("[Monitor] OnAsyncGetError: {0} returned with error: {1}",
                     deviceDescriptor, message);
+            }
+
+            EventHandler<EventArgs> contactFailed = ContactFailed;
+            if (contactFailed != null)
+            {
+                contactFailed(this, EventArgs.Empty);
             }
 
 

@@ -1,6 +1,3 @@
-using Granados.SSH2;
-using Garvevik.Decoder;
-using Garvevik.Encoder;
 using System;
 using System.Timers;
 

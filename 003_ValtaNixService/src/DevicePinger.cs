@@ -5,9 +5,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
-using ValtaNix.Core.Inventory;
 using log4net;
-using Garvevik.Core.Process;
 
 namespace ValtaNix.Service
 {
@@ -131,8 +129,9 @@ namespace ValtaNix.Service
                         serialNumber, pe.Address);
 
                         // A reply still pending is cancelled, and the completion then returns
-                        // early on Cancelled.
-                        if (pe.Ping != null)
+                        // early on Cancelled. Only a pending ping is cancelled: Mono's
+                        // SendAsyncCancel throws when none is in progress.
+                        if (pe.Ping != null && pe.PingInProgress)
                             pe.Ping.SendAsyncCancel();
                         pe.Dispose();                        
                     }
@@ -216,8 +215,8 @@ namespace ValtaNix.Service
             lock (pe)
             {
                 // Success clears both counters, which restarts the slow cadence and re-arms
-                // DeviceLost.
-                if (args.Reply.Status == IPStatus.Success)
+                // DeviceLost. A ping that failed with an error has no reply and counts as failed.
+                if (args.Error == null && args.Reply != null && args.Reply.Status == IPStatus.Success)
                 {
                     pe.RetryCount = 0;
                     pe.TimerSkipCount = 0;
@@ -226,7 +225,7 @@ namespace ValtaNix.Service
                 {
                     Log.WarnFormat(CultureInfo.InvariantCulture,
                         "[Discovery]: Ping #{0} of device SN<{1}> at {2} failed: {3}",
-                        pe.RetryCount, pe.SerialNumber, pe.Address, args.Reply.Status);
+                        pe.RetryCount, pe.SerialNumber, pe.Address, args.Reply != null ? (object)args.Reply.Status : args.Error);
 
                     if (pe.RetryCount == RetryMaxCount)
                     {
@@ -258,7 +257,7 @@ namespace ValtaNix.Service
                 {
                     lock (pd)
                     {
-                        if (pd.Ping != null)
+                        if (pd.Ping != null && pd.PingInProgress)
                             pd.Ping.SendAsyncCancel();
                         pd.Dispose();
                     }

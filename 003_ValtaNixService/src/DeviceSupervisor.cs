@@ -76,6 +76,7 @@ namespace ValtaNix.Service
 
             // hook context retrieval
             DeviceContextMonitor.ContextRetrieved += this.DeviceContextMonitor_ContextRetrieved;
+            DeviceContextMonitor.ContactFailed += this.DeviceContextMonitor_ContactFailed;
 
             // Start service
             this.upnpMonitor.Start();
@@ -159,9 +160,9 @@ namespace ValtaNix.Service
                 // for a device in another subnet.
                 foreach (var ctxMon in this.devContextMonitorBySerial.Values)
                 {
-                    // IPAddress does not overload ==, so this compares references; an equal
-                    // address held in a different IPAddress instance does not match here.
-                    if (ctxMon.Address == deviceAddress)
+                    // IPAddress does not overload ==, so addresses are compared with Equals: an
+                    // equal address held in a different IPAddress instance matches here.
+                    if (Equals(ctxMon.Address, deviceAddress))
                     {
                         Log.WarnFormat("[Discovery] ContactDevice: {0} already monitored for {1}", ctxMon.Address, ctxMon.SerialNumber);
                         isDeviceAlreadyMonitored = true;
@@ -173,7 +174,7 @@ namespace ValtaNix.Service
                 {
                     // A device that is already being contacted but has not answered yet is found
                     // here, which stops a second monitor from being created for the same address.
-                    DeviceContextMonitor unknownDevCtxMon = this.unknownDevContextMonitors.Find(mon => (mon.Address == deviceAddress));
+                    DeviceContextMonitor unknownDevCtxMon = this.unknownDevContextMonitors.Find(mon => (Equals(mon.Address, deviceAddress)));
                     if(null == unknownDevCtxMon)
                     {
                         this.devContextMonitorsLockSlim.EnterWriteLock();
@@ -281,11 +282,11 @@ namespace ValtaNix.Service
             {
                 // A context whose Info is neither decoder nor encoder data, including null Info,
                 // gives Unknown. The callers shown only pass contexts whose Info is not null.
-                return DeviceType.D;
+                return DeviceType.Decoder;
             }
             if (context.Info is EncoderInfoData)
             {
-                return DeviceType.E;
+                return DeviceType.Encoder;
             }
             return DeviceType.Unknown;
         }
@@ -416,6 +417,29 @@ namespace ValtaNix.Service
         }
 
         /// <summary>
+        /// Event handler called when a context monitor failed to get a device context. Only an address
+        /// that has not given a context yet (as ContactDevice leaves it) counts as a failed contact.
+        /// </summary>
+        private void DeviceContextMonitor_ContactFailed(object sender, EventArgs e)
+        {
+            DeviceContextMonitor ctxMonitor = sender as DeviceContextMonitor;
+            bool isUnknownDevice;
+            this.devContextMonitorsLockSlim.EnterReadLock();
+            try
+            {
+                isUnknownDevice = this.unknownDevContextMonitors.Contains(ctxMonitor);
+            }
+            finally
+            {
+                this.devContextMonitorsLockSlim.ExitReadLock();
+            }
+            if (isUnknownDevice)
+            {
+                this.deviceController.OnContactFailed(ctxMonitor.Address);
+            }
+        }
+
+        /// <summary>
         /// All changes will have been at least applied to the store, might still be some processing to go though, like
         /// for example getting the MAC address.
         /// </summary>
@@ -448,9 +472,9 @@ namespace ValtaNix.Service
                             args.Device.SerialNumber, args.Device.DiscoveryState);
                         break;
                 }
-                // Devices that are not discovered get a context monitor, because this is the only
-                // way such devices are followed.
-                if (args.Device.DiscoveryState == DeviceDiscoveryState.NotDiscovered)
+                // Devices found by UPnP get a context monitor, because this is the only way their
+                // context is followed.
+                if (args.Device.DiscoveryState == DeviceDiscoveryState.FoundByUpnp)
                 {
                     // check if contact monitor need to be created
                     AddDCMonitor(args.Device);
@@ -488,7 +512,7 @@ namespace ValtaNix.Service
                     ctxMonitor.Address = device.Address;
                 }
                 // create new monitor if not in unknown list for sure!
-                else if(null == this.unknownDevContextMonitors.Find(mon => (mon.Address == device.Address)))
+                else if(null == this.unknownDevContextMonitors.Find(mon => (Equals(mon.Address, device.Address))))
                 {
                     this.devContextMonitorsLockSlim.EnterWriteLock();
                     try
@@ -589,7 +613,7 @@ namespace ValtaNix.Service
                     // advances an enumerator over a dictionary that has changed.
                     foreach (var deviceCtxMonitor in this.devContextMonitorBySerial.Values)
                     {
-                        if (deviceCtxMonitor.Address == device.Address)
+                        if (Equals(deviceCtxMonitor.Address, device.Address))
                         {
                             this.devContextMonitorsLockSlim.EnterWriteLock();
                             try
@@ -607,7 +631,7 @@ namespace ValtaNix.Service
                     }
                     if (!deviceCtxMonitorFound)
                     {
-                        DeviceContextMonitor unknownDevCtxMon = this.unknownDevContextMonitors.Find(mon => (mon.Address == device.Address));
+                        DeviceContextMonitor unknownDevCtxMon = this.unknownDevContextMonitors.Find(mon => (Equals(mon.Address, device.Address)));
                         if (null != unknownDevCtxMon)
                         {
                             this.devContextMonitorsLockSlim.EnterWriteLock();

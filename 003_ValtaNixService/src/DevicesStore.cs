@@ -2,7 +2,6 @@ namespace ValtaNix.Service {
 	using System;
 	using System.Collections.Generic;
 	using System.Net;
-	using System.ServiceModel;
 	using System.Threading;
 	using System.Timers;
 	using Garvevik.Types;
@@ -171,10 +170,10 @@ namespace ValtaNix.Service {
 
 				// if not found (new device)
 				if (deviceInStore == null) {
-					// A new device is accepted only in two cases: Lost with no context, or
-					// Accessible with General, Info and Settings all present. Any other
+					// A new device is accepted only in two cases: Lost or found by UPnP with no
+					// context, or Accessible with General, Info and Settings all present. Any other
 					// combination returns null and leaves both dictionaries untouched.
-					if ((basicInfo.DiscoveryState == DeviceDiscoveryState.Lost && context == null)
+					if (((basicInfo.DiscoveryState == DeviceDiscoveryState.Lost || basicInfo.DiscoveryState == DeviceDiscoveryState.FoundByUpnp) && context == null)
 						|| (basicInfo.DiscoveryState == DeviceDiscoveryState.Accessible && context != null && context.General != null && context.Info != null && context.Settings != null)) {
 						// update the device list
 						deviceInStore = new CompleteDeviceInfo(basicInfo, null);

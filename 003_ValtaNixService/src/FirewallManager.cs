@@ -4,6 +4,8 @@ namespace ValtaNix.Service {
 	using System.Runtime.InteropServices;
 	using NetFwTypeLib;
 	using log4net;
+	// Mono has no COM activation by ProgID: Type.GetTypeFromProgID resolves through the NetFwTypeLib stand-in.
+	using Type = NetFwTypeLib.ComActivation;
 
 	/// <summary>
 	/// Provides method for interacting with Windows firewall

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using Garvevik.Types;
 using Matrox.Utilities;
+using SimpleXmlSerializer = ValtaNix.Core.SimpleXmlSerializer;
 
 
 namespace ValtaNix.Service

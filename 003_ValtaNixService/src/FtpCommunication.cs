@@ -56,6 +56,8 @@ namespace ValtaNix.Service
             Stream requestStream = null;
 
             bool requestIsValid = false;
+            int attempts = 0;
+            int retries = 0;
 
             if (File.Exists(localSourceFile))
             {
@@ -140,7 +142,7 @@ namespace ValtaNix.Service
 
                             // If there was a problem in the write, wait for the initial request to catch up and query 
                             // how many bytes.  The last loop for this file will reach the end and should recover then.
-                            while (!requestIsValid)
+                            while (!requestIsValid && retries++ < MaxAttempts)
                             {
                                 try
                                 {
@@ -170,6 +172,13 @@ namespace ValtaNix.Service
                                 }
 
                             }
+
+                            if (!requestIsValid)
+                            {
+                                inputFile.Close();
+                                Log.Debug("FtpCommunication.SendFile gave up after " + MaxAttempts + " retries.");
+                                return false;
+                            }
                         }
 
                         fileOffset += bytesToWrite;
@@ -181,20 +190,26 @@ namespace ValtaNix.Service
 
                         FtpWebResponse response = (FtpWebResponse)request.GetResponse();
                         response.Close();
+                        completed = true;
                     }
                     catch (Exception exc)
                     {
                         Log.Error("FtpCommunication.SendFile cleanup threw exception", exc);
                     }
 
-                    completed = true;
                     break;
                 }
-            } while (!completed);
+            } while (!completed && ++attempts < MaxAttempts);
 
-            Log.Debug("FtpCommunication.SendFile completed.");
-            return true;
+            inputFile.Close();
+            Log.Debug("FtpCommunication.SendFile completed: " + completed);
+            return completed;
         }
+
+        /// <summary>
+        /// How many times a request is opened before the transfer is given up.
+        /// </summary>
+        private const int MaxAttempts = 3;
 
         private static readonly ILog Log = log4net.LogManager.GetLogger(typeof(FileTransferProgressDelegate));
     }

@@ -1,5 +1,6 @@
 using Garvevik.Types;
 using Matrox.Utilities;
+using SimpleXmlSerializer = ValtaNix.Core.SimpleXmlSerializer;
 using System;
 using System.Xml.Serialization;
 using System.IO;

@@ -700,9 +700,9 @@ namespace ValtaNix.Service
 		/// </returns>
 		public Result GetUserRoleOnDevice(Device device, string userName, char[] password, out UserRole role)
 		{
-			// Stays None on every failure path, so callers must check the result before reading
+			// Stays Undefined on every failure path, so callers must check the result before reading
 			// it.
-			role = UserRole.None;
+			role = UserRole.Undefined;
 
 			string serial = ServiceDeviceController.GetSerial(device);
 
@@ -1534,7 +1534,7 @@ namespace ValtaNix.Service
 		/// Uses the same snapshot, purge and task dispatch as the other events. Each subscriber
 		/// gets its own IPAddressEventArgs.
 		/// </summary>
-		private void OnContactFailed(IPAddress address)
+		internal void OnContactFailed(IPAddress address)
 		{
 			Delegate[] invocationList = null;
 			lock (this.deviceContactFailedSyncLock)

@@ -9,9 +9,11 @@ using System.Net;
 using log4net;
 using System.Threading.Tasks;
 using ValtaNix.Core;
-using BasicDeviceInfo=ValtaNix.Core.BasicDeviceInfo;
+using BasicDeviceInfo=ValtaNix.Service.BasicDeviceInfo;
 using DeviceType=Garvevik.Types.DeviceType;
 using Matrox.Utilities;
+// Mono's ServiceController is not implemented on Linux: the SSDP service is asked through the UPNPLib stand-in.
+using ServiceController = UPNPLib.SsdpServiceController;
 
 namespace ValtaNix.Service
 {
@@ -216,7 +218,7 @@ namespace ValtaNix.Service
             lock (lockObject)
             {
                 string modelName = upnpDevice.ModelName;
-                DeviceType deviceType = DeviceType.Undefined;
+                DeviceType deviceType = DeviceType.Unknown;
 
                 // "Encoder" is checked first, so a model name containing both words counts as an
                 // encoder. The match is case-sensitive.
@@ -234,7 +236,7 @@ namespace ValtaNix.Service
                     Log.ErrorFormat("Unable to add Device with UDN '{0}' to the store - unable to extract serial number!",
                         upnpDevice.UniqueDeviceName);
                 }
-                else if (deviceType == DeviceType.Undefined)
+                else if (deviceType == DeviceType.Unknown)
                 {
                     Log.ErrorFormat("Unable to add Device SN<{0}> to the store - unknown device type!", serial);
                 }

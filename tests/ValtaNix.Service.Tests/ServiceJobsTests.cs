@@ -1,0 +1,286 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using ValtaNix.Core;
+using Xunit;
+
+namespace ValtaNix.Service.Tests
+{
+    using DeviceChangedEventArgs = ValtaNix.Core.DeviceChangedEventArgs;
+    using DeviceChanges = ValtaNix.Core.DeviceChanges;
+
+    /// <summary>
+    /// One test per job of the service, through DeviceControllerFactory, against the device stand-in.
+    /// </summary>
+    [Collection("Service")]
+    public class ServiceJobsTests
+    {
+        private readonly ServiceFixture service;
+
+        public ServiceJobsTests(ServiceFixture service)
+        {
+            this.service = service;
+        }
+
+        private IDeviceController Controller
+        {
+            get { return this.service.Controller; }
+        }
+
+        private static string FtpRoot
+        {
+            get { return Environment.GetEnvironmentVariable("DEVICE_STANDIN_DIR") ?? Path.Combine(Path.GetTempPath(), "valtanix-devices"); }
+        }
+
+        [Fact]
+        public void AddDeviceByIp_ListsItWithInfoSettingsAndStatistics()
+        {
+            Encoder encoder = this.service.Encoder();
+
+            Assert.Equal(ServiceFixture.EncoderAddress, encoder.Address);
+            Assert.NotNull(encoder.EncoderInfo);
+            Assert.NotNull(encoder.EncoderSettings);
+            Assert.True(ServiceFixture.WaitFor(() => this.service.Find<Encoder>(ServiceFixture.EncoderSerial).Statistics.Count > 0, 20));
+        }
+
+        [Fact]
+        public void UpnpDiscovery_AddsTheDeviceItsDescriptionNames()
+        {
+            Decoder decoder = this.service.Decoder();
+
+            Assert.Equal(IPAddress.Parse("127.0.0.3"), decoder.Address);
+            Assert.NotNull(decoder.DecoderInfo);
+        }
+
+        [Fact]
+        public void DeviceChanged_FollowsAChangeOfSettings()
+        {
+            Encoder encoder = this.service.Encoder();
+            var changes = new BlockingCollection<DeviceChangedEventArgs>();
+            EventHandler<DeviceChangedEventArgs> handler = (s, e) => changes.Add(e);
+            this.Controller.DeviceChanged += handler;
+            try
+            {
+                EncoderSettingsData settings = encoder.EncoderSettings;
+                settings.FriendlyName = "changed " + Guid.NewGuid().ToString("N");
+                Assert.True(this.Controller.Apply(encoder, settings, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
+
+                DeviceChangedEventArgs change;
+                do
+                {
+                    Assert.True(changes.TryTake(out change, TimeSpan.FromSeconds(20)), "no DeviceChanged");
+                }
+                while (!change.Changes.HasFlag(DeviceChanges.Settings) || change.Device.DeviceInfo.SerialNumber != ServiceFixture.EncoderSerial);
+                Assert.Equal(settings.FriendlyName, change.Device.DeviceSettings.FriendlyName);
+            }
+            finally
+            {
+                this.Controller.DeviceChanged -= handler;
+            }
+        }
+
+        [Fact]
+        public void ContactingAnAddressNothingAnswers_RaisesDeviceContactFailedFromOneMonitor()
+        {
+            var failed = new BlockingCollection<IPAddress>();
+            EventHandler<IPAddressEventArgs> handler = (s, e) => failed.Add(e.Address);
+            this.Controller.DeviceContactFailed += handler;
+            try
+            {
+                // Two requests for one address (each call brings its own IPAddress instance) share one monitor.
+                this.Controller.TryContactDevice(IPAddress.Parse("127.0.0.9"));
+                this.Controller.TryContactDevice(IPAddress.Parse("127.0.0.9"));
+
+                IPAddress address;
+                Assert.True(failed.TryTake(out address, TimeSpan.FromSeconds(20)), "no DeviceContactFailed");
+                Assert.Equal(IPAddress.Parse("127.0.0.9"), address);
+                System.Threading.Thread.Sleep(5000);
+                Assert.InRange(failed.Count, 1, 3);
+            }
+            finally
+            {
+                this.Controller.DeviceContactFailed -= handler;
+            }
+        }
+
+        [Fact]
+        public void LostDevice_IsMarkedLostThenRemoved()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "valtanix-lost-device");
+            Directory.CreateDirectory(Path.Combine(dir, "failsafe"));
+            var standIn = Process.Start(new ProcessStartInfo("dotnet",
+                "\"" + Path.Combine(FtpRoot, "app", "DeviceStandIn.dll") + "\" encoder=127.0.0.4 decoder=127.0.0.5 " +
+                "encoderSerial=E0000004 decoderSerial=D0000005 encoderFtpRoot=" + dir + " decoderFtpRoot=" + dir) { UseShellExecute = false });
+            try
+            {
+                Encoder lost = this.service.Accessible<Encoder>("E0000004");
+                standIn.Kill();
+                Assert.True(ServiceFixture.WaitFor(() => this.service.Find<Encoder>("E0000004").Accessibility == DeviceAccessibility.Lost, 30));
+
+                Assert.True(this.Controller.RemoveDevice(lost).IsSuccess);
+                Assert.True(ServiceFixture.WaitFor(() => this.service.Find<Encoder>("E0000004") == null, 10));
+            }
+            finally
+            {
+                if (!standIn.HasExited)
+                {
+                    standIn.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void EncoderApply_StartsAndStopsEncodingAndRecording()
+        {
+            foreach (StreamAction action in new[] { StreamAction.Start, StreamAction.Stop })
+            {
+                Encoder encoder = this.service.Encoder();
+                EncoderSettingsData settings = encoder.EncoderSettings;
+                settings.Action = action;
+                settings.Recording.Enable = action == StreamAction.Start;
+
+                Assert.True(this.Controller.Apply(encoder, settings, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
+                Assert.True(ServiceFixture.WaitFor(() =>
+                {
+                    EncoderSettingsData now = this.service.Find<Encoder>(ServiceFixture.EncoderSerial).EncoderSettings;
+                    return now.Action == action && now.Recording.Enable == (action == StreamAction.Start);
+                }, 20));
+            }
+        }
+
+        [Fact]
+        public void DecoderApply_StopsDecodingAndRefusesAStreamStart()
+        {
+            Decoder decoder = this.service.Decoder();
+            DecoderSettingsData settings = decoder.DecoderSettings;
+            settings.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Stop;
+            settings.FailsafeDelay = settings.FailsafeDelay + 1;
+
+            Assert.True(this.Controller.Apply(decoder, settings, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
+            Assert.True(ServiceFixture.WaitFor(() =>
+            {
+                DecoderSettingsData now = this.service.Find<Decoder>(ServiceFixture.DecoderSerial).DecoderSettings;
+                return now.FailsafeDelay == settings.FailsafeDelay && now.ActionByStreamId[DecodeStreamId.Stream1] == StreamAction.Stop;
+            }, 20));
+
+            // The firmware cannot start a decoder stream: the controller refuses it before the device is called.
+            settings.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Start;
+            ResultCollection refused = this.Controller.Apply(decoder, settings, ServiceFixture.User, ServiceFixture.Pw());
+            Assert.Equal(ResultValue.InvalidParameters, refused.Single().Value);
+        }
+
+        [Fact]
+        public void NetworkSettings_AreAppliedWithTheDeviceSettings()
+        {
+            Encoder encoder = this.service.Encoder();
+            EncoderSettingsData settings = encoder.EncoderSettings;
+            string port = settings.AllNetworkData.Keys.First();
+            string dnsName = "enc-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            settings.AllNetworkData[port].DnsName = dnsName;
+
+            Assert.True(this.Controller.Apply(encoder, settings, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
+            Assert.True(ServiceFixture.WaitFor(() =>
+                this.service.Find<Encoder>(ServiceFixture.EncoderSerial).EncoderSettings.AllNetworkData[port].DnsName == dnsName, 20));
+        }
+
+        [Fact]
+        public void Reboot_IsAcceptedAndTheDeviceComesBack()
+        {
+            Decoder decoder = this.service.Decoder();
+
+            Assert.True(this.Controller.Reboot(decoder, ServiceFixture.User, ServiceFixture.Pw()).IsSuccess);
+            this.service.Decoder();
+        }
+
+        [Fact]
+        public void DeviceTime_IsSetToNowAndToAUserDefinedTime()
+        {
+            Encoder encoder = this.service.Encoder();
+            var times = new BlockingCollection<DeviceChangedEventArgs>();
+            EventHandler<DeviceChangedEventArgs> handler = (s, e) => { if (e.DeviceTime != null && e.Device.Address.Equals(encoder.Address)) times.Add(e); };
+            this.Controller.DeviceChanged += handler;
+            try
+            {
+                Assert.True(this.Controller.SetCurrentDateTimeToDevice(encoder, ServiceFixture.User, ServiceFixture.Pw()).IsSuccess);
+                var wanted = new DateTime(2031, 5, 6, 7, 8, 9);
+                Assert.True(this.Controller.SetUserDefinedDateTime(encoder, new SystemTime(wanted), ServiceFixture.User, ServiceFixture.Pw()).IsSuccess);
+
+                DeviceChangedEventArgs change;
+                do
+                {
+                    Assert.True(times.TryTake(out change, TimeSpan.FromSeconds(20)), "no device time");
+                }
+                while (change.DeviceTime.DateTime.Year != 2031);
+            }
+            finally
+            {
+                this.Controller.DeviceChanged -= handler;
+            }
+        }
+
+        [Fact]
+        public void FailsafeFiles_AreUploadedDeletedAndAllDeleted()
+        {
+            Decoder decoder = this.service.Decoder();
+            string failsafe = Path.Combine(FtpRoot, "decoder", "failsafe");
+            string[] names = { "one.mp4", "two.mp4" };
+            foreach (string name in names)
+            {
+                string local = Path.Combine(Path.GetTempPath(), name);
+                File.WriteAllBytes(local, new byte[4096]);
+                Assert.True(this.Controller.UploadFailsafeFile(decoder, local, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
+                Assert.Equal(4096, new FileInfo(Path.Combine(failsafe, name)).Length);
+            }
+
+            Assert.True(this.Controller.DeleteFailsafeFile(decoder, "one.mp4", ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
+            Assert.False(File.Exists(Path.Combine(failsafe, "one.mp4")));
+            Assert.True(File.Exists(Path.Combine(failsafe, "two.mp4")));
+
+            Assert.True(this.Controller.DeleteAllFailsafeFiles(decoder, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
+            Assert.Empty(Directory.GetFiles(failsafe));
+        }
+
+        [Fact]
+        public void UserRoleAndPassword_ChangeIsEnforcedAndAWrongPasswordRefused()
+        {
+            Decoder decoder = this.service.Decoder();
+            UserRole role;
+            Assert.True(this.Controller.GetUserRoleOnDevice(decoder, ServiceFixture.User, ServiceFixture.Pw(), out role).IsSuccess);
+            Assert.Equal(UserRole.Administrator, role);
+
+            Assert.True(this.Controller.ChangeDevicePassword(decoder, ServiceFixture.User, ServiceFixture.Pw(), "n3w".ToCharArray()).IsSuccess);
+            try
+            {
+                Assert.Equal(ResultValue.FailBadCredentials, this.Controller.SetCurrentDateTimeToDevice(decoder, ServiceFixture.User, ServiceFixture.Pw()).Value);
+                Assert.True(this.Controller.SetCurrentDateTimeToDevice(decoder, ServiceFixture.User, "n3w".ToCharArray()).IsSuccess);
+            }
+            finally
+            {
+                Assert.True(this.Controller.ChangeDevicePassword(decoder, ServiceFixture.User, "n3w".ToCharArray(), ServiceFixture.Pw()).IsSuccess);
+            }
+        }
+
+        [Fact]
+        public void FixedVideoModes_AreReadFromVideoModeList()
+        {
+            Assert.NotEmpty(this.Controller.FixedVideoParametersCollection);
+            Assert.All(this.Controller.FixedVideoParametersCollection, mode => Assert.True(mode.PixelClock > 0));
+        }
+
+        [Fact]
+        public void KnownDevices_AreKeptAcrossARestart()
+        {
+            this.service.Encoder();
+            Assert.True(ServiceFixture.WaitFor(() => File.Exists(FileLocations.DevicesStoreXmlFilePath) &&
+                File.ReadAllText(FileLocations.DevicesStoreXmlFilePath).Contains(ServiceFixture.EncoderSerial), 10));
+
+            this.service.Restart();
+
+            Assert.NotNull(this.service.Find<Encoder>(ServiceFixture.EncoderSerial));
+            this.service.Accessible<Encoder>(ServiceFixture.EncoderSerial);
+        }
+    }
+}
