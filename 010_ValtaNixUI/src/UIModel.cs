@@ -489,7 +489,7 @@ namespace ValtaNix.UI
 
             if (changes.HasFlag(DeviceChanges.Accessibility))
             {
-                // Only DefectiveFirmware and Accessible update the shown address; an unreachable
+                // Only FoundByUpnp and Accessible update the shown address; an unreachable
                 // device keeps its last known address.
                 device.Accessibility = e.Device.Accessibility;
 
