@@ -9,13 +9,6 @@ namespace Matrox.AuditEntry
   public sealed class RawAuditEntryPair
   {
     /// <summary>
-    /// Initializes a new instance of the RawAuditEntryPair class.
-    /// </summary>
-    public RawAuditEntryPair()
-    {
-    }
-
-    /// <summary>
     /// Initializes a new instance of the RawAuditEntryPair class with the header and event bytes.
     /// </summary>
     /// <param name="headerData">The marshaled AuditEntryHeader</param>

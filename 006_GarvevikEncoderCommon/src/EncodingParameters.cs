@@ -18,10 +18,6 @@ namespace Garvevik.Encoder.Common
 
         private GarvevikTypes.Size frameSize;
 
-        private uint minTargetBitrate;
-
-        private uint maxTargetBitrate;
-
         private uint targetBitrate;
 
         private GarvevikTypes.EncodingPreset encodingPreset;
@@ -48,20 +44,6 @@ namespace Garvevik.Encoder.Common
         {
             get { return frameSize; }
             set { frameSize = value; }
-        }
-
-        /// <summary>Lowest target bitrate (Kbps) the encoder accepts.</summary>
-        public uint MinTargetBitrate
-        {
-            get { return minTargetBitrate; }
-            set { minTargetBitrate = value; }
-        }
-
-        /// <summary>Highest target bitrate (Kbps) the encoder accepts.</summary>
-        public uint MaxTargetBitrate
-        {
-            get { return maxTargetBitrate; }
-            set { maxTargetBitrate = value; }
         }
 
         /// <summary>Desired bitrate (Kbps) of the encoded stream.</summary>
@@ -137,8 +119,6 @@ namespace Garvevik.Encoder.Common
             return (other != null) &&
                    (other.UseCaptureSize == UseCaptureSize) &&
                    (other.FrameSize == FrameSize) &&
-                   (other.MinTargetBitrate == MinTargetBitrate) &&
-                   (other.MaxTargetBitrate == MaxTargetBitrate) &&
                    (other.TargetBitrate == TargetBitrate) &&
                    (other.EncodingPreset == EncodingPreset) &&
                    (other.Gop == Gop) &&
@@ -150,13 +130,13 @@ namespace Garvevik.Encoder.Common
 
         public override int GetHashCode()
         {
-            return UseCaptureSize.GetHashCode() ^ FrameSize.GetHashCode() ^ MinTargetBitrate.GetHashCode() ^ MaxTargetBitrate.GetHashCode() ^ TargetBitrate.GetHashCode() ^ EncodingPreset.GetHashCode() ^ Gop.GetHashCode() ^ RateControl.GetHashCode() ^ MulticastTtl.GetHashCode() ^ MulticastAddress.GetHashCode() ^ ParametersPresents.GetHashCode();
+            return UseCaptureSize.GetHashCode() ^ FrameSize.GetHashCode() ^ TargetBitrate.GetHashCode() ^ EncodingPreset.GetHashCode() ^ Gop.GetHashCode() ^ RateControl.GetHashCode() ^ MulticastTtl.GetHashCode() ^ MulticastAddress.GetHashCode() ^ ParametersPresents.GetHashCode();
         }
 
         public override string ToString()
         {
-            return string.Format(CultureInfo.InvariantCulture, "EncodingParameters use capture size = {0}, frame size = {1}, minimum bitrate = {2}, maximum bitrate = {3}, target bitrate = {4}, encoding preset = {5}, Gop = {6}, rate control = {7}, multicast ttl = {8}, multicast address = {9}, present = {10}",
-                                 UseCaptureSize, FrameSize, MinTargetBitrate, MaxTargetBitrate, TargetBitrate, EncodingPreset, Gop, RateControl, MulticastTtl, MulticastAddress, ParametersPresents);
+            return string.Format(CultureInfo.InvariantCulture, "EncodingParameters use capture size = {0}, frame size = {1}, target bitrate = {2}, encoding preset = {3}, Gop = {4}, rate control = {5}, multicast ttl = {6}, multicast address = {7}, present = {8}",
+                                 UseCaptureSize, FrameSize, TargetBitrate, EncodingPreset, Gop, RateControl, MulticastTtl, MulticastAddress, ParametersPresents);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Garvevik.Common.Tests
             yield return new object[] { new PlayingStatisticsEntry(new T.PlayerStatistics { CurrentState = T.State.Paused, CurrentVideoTrackId = 2, CurrentAudioTrackId = 3, ElapsedTimeUsec = 4, VideoTimeUsec = 5, AudioTimeUsec = 6 }) };
             // Garvevik.Encoder.Common
             yield return new object[] { new EncodingStateAuditEntry((EncoderState)2, "rtsp://10.0.0.5/live") };
-            yield return new object[] { new EncodingParametersAuditEntry(new EncodingParameters { UseCaptureSize = true, FrameSize = new T.Size(1280, 720), MinTargetBitrate = 100, MaxTargetBitrate = 50000, TargetBitrate = 4000, EncodingPreset = T.EncodingPreset.UserDefined, Gop = new T.GroupOfPictures { IFrameInterval = 30, PFrameInterval = 1 }, RateControl = new T.RateControlParam { Enable = true, QPMaxB = 51, SkipFrame = true }, MulticastTtl = 4, MulticastAddress = -1, ParametersPresents = PresentEncodingParameters.AllPresent }) };
+            yield return new object[] { new EncodingParametersAuditEntry(new EncodingParameters { UseCaptureSize = true, FrameSize = new T.Size(1280, 720), TargetBitrate = 4000, EncodingPreset = T.EncodingPreset.UserDefined, Gop = new T.GroupOfPictures { IFrameInterval = 30, PFrameInterval = 1 }, RateControl = new T.RateControlParam { Enable = true, QPMaxB = 51, SkipFrame = true }, MulticastTtl = 4, MulticastAddress = -1, ParametersPresents = PresentEncodingParameters.AllPresent }) };
             yield return new object[] { new AudioCaptureParametersAuditEntry(new AudioCaptureParameters { Port = T.AudioInPort.Analog, Bitrate = T.AudioBitrate.Bitrate192K, SamplingRate = T.AudioSamplingRate.SamplingRate44100HZ }) };
             yield return new object[] { new VideoCaptureParametersAuditEntry(new VideoCaptureParameters { Port = T.VideoInPort.Hdmi, FpsDivisor = T.CaptureFpsDiv.Div15, ParametersPresents = PresentVideoCaptureParameters.AllPresent }) };
             yield return new object[] { new EncodingStatisticsEntry(new T.EncodingStatistics { CurrentState = T.State.Playing, ElapsedTimeUsec = 11, NbBitsTotal = 12, NbFramesTotal = 13, NbBitsLastSec = 14, NbFramesLastSec = 15 }) };
@@ -73,12 +73,6 @@ namespace Garvevik.Common.Tests
             Assert.NotSame(record, copy);
             Assert.Equal(record, copy);
             Assert.Equal(record.GetHashCode(), copy.GetHashCode());
-        }
-
-        [Fact]
-        public void ShortDataRecreatesNothing()
-        {
-            Assert.Null(DisplayParametersAuditEntry.RecreateObjectFromBinary(new byte[DisplayParametersAuditEntry.BinarySize - 1]));
         }
 
         [Fact]

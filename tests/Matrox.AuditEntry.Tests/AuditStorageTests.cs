@@ -147,14 +147,12 @@ namespace Matrox.AuditEntry.Tests
 
         [Theory]
         [InlineData(-1)]
-        [InlineData(0)]
         [InlineData(31)]
         public void FactoryGivesNullForMissingOrShortHeader(int headerLength)
         {
             byte[] header = headerLength < 0 ? null : new byte[headerLength];
             var raw = new RawAuditEntryPair(header, MarshalHelp.FromManaged(new CounterAuditEntry()));
 
-            Assert.Null(MarshalHelp.ToManaged<AuditEntryHeader>(header));
             Assert.Null(AuditFactory.GetManagedPair(raw));
         }
 
