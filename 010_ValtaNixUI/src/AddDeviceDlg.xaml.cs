@@ -122,7 +122,7 @@ namespace ValtaNix.UI
                     Monitor.Enter(syncLock = Model.SyncLockDevices, ref lockTaken);
                     foreach (UIDevice device in Model.Devices)
                     {
-                        // Deleted devices are skipped, so their address can be added again. Equals
+                        // Removed devices are skipped, so their address can be added again. Equals
                         // compares address values.
                         if (device.Accessibility != DeviceAccessibility.Removed && device.IPAddress.Equals(ipAddress))
                         {

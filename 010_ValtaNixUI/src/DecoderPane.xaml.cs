@@ -247,7 +247,7 @@ namespace ValtaNix.UI
 			// we want to start the play from the current device state, not its clone
 
             DecoderSettingsData uiDecoderDevice = editableSettings.UiWorkingSettings.CoreDeviceSettings as DecoderSettingsData;
-            // The Play action is set on the working copy's core settings, so InternalApply clones
+            // The Start action is set on the working copy's core settings, so InternalApply clones
             // it together with the user's pending edits.
             uiDecoderDevice.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Start;
             this.InternalApply();

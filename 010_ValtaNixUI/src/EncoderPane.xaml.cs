@@ -245,7 +245,7 @@ namespace ValtaNix.UI
 
             SplashScreenControl.Show<IndeterminateProgressSplashScreen>();
 
-            // The Starting action is set on the live settings, so InternalApply sends it along
+            // The Start action is set on the live settings, so InternalApply sends it along
             // with any edited values.
             var editorSettingsData = this.editableSettings.UiWorkingSettings.CoreDeviceSettings as ValtaNix.Core.EncoderSettingsData;
 
@@ -365,7 +365,7 @@ namespace ValtaNix.UI
 
             var editableSettingsData = this.editableSettings.UiWorkingSettings.CoreDeviceSettings as ValtaNix.Core.EncoderSettingsData;
 
-            // A delayed recording that is not yet running is sent with a Stopping action so the
+            // A delayed recording that is not yet running is sent with a Stop action so the
             // device does not start streaming at once.
             if (editableSettingsData.Recording.Enable && editableSettingsData.Recording.IsDelayed && !this.encoder.UiEncoderInfo.DelayedRecordingInProgress)
             {

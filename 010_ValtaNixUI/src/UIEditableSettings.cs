@@ -242,13 +242,13 @@ namespace ValtaNix.UI
 
             if (this.UiWorkingSettings.UIDevice.UserRole == UserRole.Observer)
             {
-                // At current design Master do not editable, thus master settings should map directly to working settings.
+                // At current design Observer do not editable, thus master settings should map directly to working settings.
                 this.coreOriginalWorkingSettings = masterSettings.DeepClone() as DeviceSettingsData;
                 this.UpdateWorkingWithMasterSettings();
             }
             else
             {
-                // In the cases that user role is not Master, Master settings will not 
+                // In the cases that user role is not Observer, Master settings will not 
                 // apply directly to the UI. Instead, it acts as a change hint, and present
                 // designer with a notice of update (defized in xxxSettingsControl_Statemodule.cs ),
                 // that User can apply.

@@ -268,7 +268,7 @@ namespace ValtaNix.UI
                             if (changeResult == PasswordChangeResults.NoActionTaken)
                             {
                                 // The default password is tried only when the current password is
-                                // empty, is rejected, or gives just Observer or None rights.
+                                // empty, is rejected, or gives just Observer or Guest rights.
                                 if (localCurrentPassword.Length == 0 ||
                                     !this.DeviceController.GetUserRoleOnDevice(coreDevice, "admin", localCurrentPassword, out roleOnDevice).IsSuccess ||
                                     roleOnDevice == UserRole.Observer || roleOnDevice == UserRole.Guest)
@@ -289,7 +289,7 @@ namespace ValtaNix.UI
                                     }
                                 }
                                 // The role here is the one from the last successful lookup; a
-                                // device that gave only Observer or None rights keeps
+                                // device that gave only Observer or Guest rights keeps
                                 // NoActionTaken.
                                 if (roleOnDevice == UserRole.Installator || roleOnDevice == UserRole.Administrator)
                                 {
@@ -501,7 +501,7 @@ namespace ValtaNix.UI
                     case DeviceAccessibility.Accessible:
                         device.IPAddress = e.Device.Address;
 
-                        // When the same event also carries the UserRole flag, the refresh below
+                        // When the same event also carries the UserAccount flag, the refresh below
                         // handles it, so the role is refreshed only once.
                         if ((changes & DeviceChanges.UserAccount) == 0)
                         {
@@ -599,7 +599,7 @@ namespace ValtaNix.UI
                     {
                         AddAvailableDecoderTarget(decoder);
                     }
-                    // Only while decoding is the video mode of stream Id0 shown; in any other
+                    // Only while decoding is the video mode of stream Stream1 shown; in any other
                     // state it is reset to the default mode.
                     if (decoder.UiDecoderInfo.State == DecoderState.Decoding)
                     {
@@ -710,7 +710,7 @@ namespace ValtaNix.UI
                 var decoder = device as UIDecoder;
                 if (decoder != null)
                 {
-                    // Only samples for stream Id0 taken while it was decoding are added to the
+                    // Only samples for stream Stream1 taken while it was decoding are added to the
                     // decoder's statistics.
                     foreach (var stat in e.Statistics)
                     {

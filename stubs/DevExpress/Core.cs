@@ -21,23 +21,13 @@ namespace DevExpress.Xpf.Core
     }
 
     /// <summary>
-    /// A splash window that shows progress and closes itself.
+    /// A splash window that closes itself.
     /// </summary>
     public interface ISplashScreen
     {
         /// <summary>
-        /// Shows the progress value.
-        /// </summary>
-        void Progress(double value);
-
-        /// <summary>
         /// Closes the splash window.
         /// </summary>
         void CloseSplashScreen();
-
-        /// <summary>
-        /// Switches between a determinate and an indeterminate progress display.
-        /// </summary>
-        void SetProgressState(bool isIndeterminate);
     }
 }

@@ -1,8 +1,9 @@
 // Stand-in for DevExpress WPF editors (DevExpress.Xpf.Editors), not the vendor's code: written from
-// the callers in 010_ValtaNixUI. Each editor derives from the nearest WPF control and adds EditValue
-// (two-way by default), the Validate event, DoValidate() and, for text editors, DisplayText. A value
-// the user enters is posted to EditValue only when Validate accepts it; a rejected value marks the
-// editor (red border, the handler's ErrorContent as tooltip) until a valid value replaces it.
+// the callers in 010_ValtaNixUI. Each editor derives from the nearest WPF control; the bound ones add
+// EditValue (two-way by default), text editors and combo boxes also the Validate event, DoValidate()
+// and (text editors) DisplayText. A value the user enters is posted to EditValue only when Validate
+// accepts it; a rejected value marks the editor (red border, the handler's ErrorContent as tooltip)
+// until a valid value replaces it.
 using System;
 using System.Globalization;
 using System.Windows;
@@ -98,7 +99,7 @@ namespace DevExpress.Xpf.Editors
 
         /// <summary>
         /// The type a parsed value is converted to before it is validated and posted; null keeps
-        /// the editor's own type (decimal for SpinEdit, double for TrackBarEdit).
+        /// the editor's own type (decimal for SpinEdit).
         /// </summary>
         internal Type EditValueType;
 
@@ -569,62 +570,10 @@ namespace DevExpress.Xpf.Editors
     }
 
     /// <summary>
-    /// A slider whose EditValue is its Value.
+    /// A plain slider.
     /// </summary>
-    public class TrackBarEdit : Slider, IEditor
+    public class TrackBarEdit : Slider
     {
-        public static readonly DependencyProperty EditValueProperty = EditorCore.RegisterEditValue(typeof(TrackBarEdit));
-
-        private readonly EditorCore core;
-
-        public TrackBarEdit()
-        {
-            this.core = new EditorCore(this, EditValueProperty, this.ReadValue,
-                v => this.SetCurrentValue(ValueProperty, v == null ? 0.0 : Convert.ToDouble(v, CultureInfo.InvariantCulture)));
-        }
-
-        public event ValidateEventHandler Validate
-        {
-            add { this.core.Validate += value; }
-            remove { this.core.Validate -= value; }
-        }
-
-        EditorCore IEditor.Core
-        {
-            get { return this.core; }
-        }
-
-        public object EditValue
-        {
-            get { return this.GetValue(EditValueProperty); }
-            set { this.SetValue(EditValueProperty, value); }
-        }
-
-        public bool DoValidate()
-        {
-            return this.core.DoValidate();
-        }
-
-        /// <summary>
-        /// The type of the posted EditValue, e.g. Int32 for a track bar bound to an int.
-        /// </summary>
-        public Type EditValueType
-        {
-            get { return this.core.EditValueType; }
-            set { this.core.EditValueType = value; }
-        }
-
-        protected override void OnValueChanged(double oldValue, double newValue)
-        {
-            base.OnValueChanged(oldValue, newValue);
-            this.core.ControlChanged();
-        }
-
-        private bool ReadValue(out object value)
-        {
-            value = this.Value;
-            return true;
-        }
     }
 
     /// <summary>
@@ -642,12 +591,6 @@ namespace DevExpress.Xpf.Editors
                 v => this.SetCurrentValue(IsCheckedProperty, v is bool ? (bool?)(bool)v : null));
         }
 
-        public event ValidateEventHandler Validate
-        {
-            add { this.core.Validate += value; }
-            remove { this.core.Validate -= value; }
-        }
-
         EditorCore IEditor.Core
         {
             get { return this.core; }
@@ -659,11 +602,6 @@ namespace DevExpress.Xpf.Editors
             set { this.SetValue(EditValueProperty, value); }
         }
 
-        public bool DoValidate()
-        {
-            return this.core.DoValidate();
-        }
-
         protected override void OnChecked(RoutedEventArgs e)
         {
             base.OnChecked(e);
@@ -673,12 +611,6 @@ namespace DevExpress.Xpf.Editors
         protected override void OnUnchecked(RoutedEventArgs e)
         {
             base.OnUnchecked(e);
-            this.core.ControlChanged();
-        }
-
-        protected override void OnIndeterminate(RoutedEventArgs e)
-        {
-            base.OnIndeterminate(e);
             this.core.ControlChanged();
         }
 

@@ -8,10 +8,7 @@ namespace DevExpress.XtraEditors.DXErrorProvider
     /// </summary>
     public enum ErrorType
     {
-        None,
         Default,
-        Information,
-        Warning,
         Critical
     }
 }
