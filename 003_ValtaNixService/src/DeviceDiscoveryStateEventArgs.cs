@@ -1,3 +1,6 @@
+using Granados.SSH2;
+using Garvevik.Decoder;
+using Garvevik.Encoder;
 using System;
 using System.Timers;
 

@@ -19,27 +19,6 @@ namespace ValtaNix.Core
         public string StreamAddress { get; set; }
 
         /// <summary>
-        /// "==" operator overloading - check equality
-        /// </summary>
-        public static bool operator ==(DecodingStreamData left, DecodingStreamData right)
-        {
-            if (ReferenceEquals(left, null))
-            {
-                return ReferenceEquals(right, null);
-            }
-
-            return left.Equals(right);
-        }
-
-        /// <summary>
-        /// "!=" operator overloading - check not equals
-        /// </summary>
-        public static bool operator !=(DecodingStreamData left, DecodingStreamData right)
-        {
-            return !(left == right);
-        }
-
-        /// <summary>
         /// Implement Equals
         /// </summary>
         public override bool Equals(object obj)

@@ -7,8 +7,7 @@ namespace ValtaNix.Core
     /// Class to hold the older RS-232 conduit data model
     /// </summary>
     [Serializable]
-    public sealed class RS232Data : IEquatable<RS232Data>,
-        IDeepCloneable
+    public sealed class RS232Data : IDeepCloneable
     {
         public RS232Data()
         {
@@ -29,79 +28,6 @@ namespace ValtaNix.Core
         public RS232StopBitCount StopBits { get; set; }
         public RS232FlowControl FlowControl { get; set; }
         public string TargetDeviceAddress { get; set; }
-
-        /// <summary>
-        /// "==" operator overloading - check equality
-        /// </summary>
-        public static bool operator ==(RS232Data left, RS232Data right)
-        {
-            if (ReferenceEquals(left, null))
-            {
-                return ReferenceEquals(right, null);
-            }
-
-            return left.Equals(right);
-        }
-
-        /// <summary>
-        /// "!=" operator overloading - check not equals
-        /// </summary>
-        public static bool operator !=(RS232Data left, RS232Data right)
-        {
-            return !(left == right);
-        }
-
-        /// <summary>
-        /// Implement Equals
-        /// </summary>
-        public override bool Equals(object obj)
-        {
-            return Equals(obj as RS232Data);
-        }
-
-        /// <summary>
-        /// IEquatable implementation
-        /// </summary>
-        public bool Equals(RS232Data other)
-        {
-            if (ReferenceEquals(other, null))
-            {
-                return false;
-            }
-
-            if (ReferenceEquals(this, other))
-            {
-                return true;
-            }
-
-            return (Enable == other.Enable) &&
-                   (BaudRate == other.BaudRate) &&
-                   (Parity == other.Parity) &&
-                   (DataBits == other.DataBits) &&
-                   (StopBits == other.StopBits) &&
-                   (FlowControl == other.FlowControl) &&
-                   (TargetDeviceAddress == other.TargetDeviceAddress);
-        }
-
-        /// <summary>
-        /// Implement GetHashCode
-        /// </summary>
-        public override int GetHashCode()
-        {
-            int hash = 17;
-            hash = hash * 23 + Enable.GetHashCode();
-            hash = hash * 23 + BaudRate.GetHashCode();
-            hash = hash * 23 + Parity.GetHashCode();
-            hash = hash * 23 + DataBits.GetHashCode();
-            hash = hash * 23 + StopBits.GetHashCode();
-            hash = hash * 23 + FlowControl.GetHashCode();
-            if (TargetDeviceAddress != null)
-            {
-                hash = hash * 23 + TargetDeviceAddress.GetHashCode();
-            }
-
-            return hash;
-        }
 
         /// <summary>
         /// Deep clones this class

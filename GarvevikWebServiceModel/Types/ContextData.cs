@@ -77,10 +77,5 @@ namespace Garvevik.Types
 
         [ProtoMember(1)]
         public DateTime DateTime { get; set; }
-
-        public override string ToString()
-        {
-            return DateTime.ToString("s");
-        }
     }
 }

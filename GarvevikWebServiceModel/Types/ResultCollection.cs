@@ -12,7 +12,7 @@ namespace Garvevik.Types
     /// </summary>
     [Serializable]
     [ProtoContract(IgnoreListHandling = true)]
-    public class ResultCollection : ICollection<Result>
+    public class ResultCollection : IEnumerable<Result>
     {
         [ProtoMember(1)]
         private List<Result> results = new List<Result>();
@@ -26,16 +26,6 @@ namespace Garvevik.Types
             results.Add(result);
         }
 
-        public int Count
-        {
-            get { return results.Count; }
-        }
-
-        public bool IsReadOnly
-        {
-            get { return false; }
-        }
-
         public void Add(Result item)
         {
             results.Add(item);
@@ -44,26 +34,6 @@ namespace Garvevik.Types
         public void AddRange(IEnumerable<Result> collection)
         {
             results.AddRange(collection);
-        }
-
-        public void Clear()
-        {
-            results.Clear();
-        }
-
-        public bool Contains(Result item)
-        {
-            return results.Contains(item);
-        }
-
-        public void CopyTo(Result[] array, int arrayIndex)
-        {
-            results.CopyTo(array, arrayIndex);
-        }
-
-        public bool Remove(Result item)
-        {
-            return results.Remove(item);
         }
 
         /// <summary>

@@ -146,7 +146,7 @@ namespace DeviceStandIn
         /// <summary>
         /// Takes the applied settings as they are; a change of Action starts or stops streaming.
         /// </summary>
-        private DeviceSettingsData ApplySettings(DeviceSettingsData applied, DeviceSettingsExtraData extraData)
+        private void ApplySettings(DeviceSettingsData applied)
         {
             bool wasStreaming = IsStreaming;
             settings = applied;
@@ -159,7 +159,6 @@ namespace DeviceStandIn
 
             info = CreateInfo();
             infoMark++;
-            return applied;
         }
 
         private DeviceInfoData CreateInfo()
@@ -217,11 +216,12 @@ namespace DeviceStandIn
         }
 
         /// <summary>
-        /// One statistics sample: counters grow by a second's worth while streaming.
+        /// One statistics sample: counters grow by a second's worth while streaming; elapsed time in
+        /// microseconds, as the UI reads it.
         /// </summary>
         private DeviceStatistics SampleStatistics()
         {
-            ulong elapsed = streamingSince.HasValue ? (ulong)(DateTime.UtcNow - streamingSince.Value).TotalSeconds : 0;
+            ulong elapsed = streamingSince.HasValue ? (ulong)((DateTime.UtcNow - streamingSince.Value).Ticks / 10) : 0;
             ulong bitsInLastSecond = 0;
             ulong framesInLastSecond = 0;
             if (IsStreaming)

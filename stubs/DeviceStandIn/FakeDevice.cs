@@ -223,7 +223,7 @@ namespace DeviceStandIn
                 };
             }
 
-            settings = ApplySettings(request.DeviceSettings, request.ExtraData);
+            ApplySettings(request.DeviceSettings);
             settingsMark++;
             return new SetSettingsRequestResponse { Results = new ResultCollection(Success()), ContextData = Context(null) };
         }

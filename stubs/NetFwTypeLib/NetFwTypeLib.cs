@@ -8,16 +8,13 @@ namespace NetFwTypeLib
 
 	public enum NET_FW_ACTION_
 	{
-		NET_FW_ACTION_BLOCK = 0,
-		NET_FW_ACTION_ALLOW = 1,
-		NET_FW_ACTION_MAX = 2
+		NET_FW_ACTION_ALLOW = 1
 	}
 
 	public enum NET_FW_RULE_DIRECTION_
 	{
 		NET_FW_RULE_DIR_IN = 1,
-		NET_FW_RULE_DIR_OUT = 2,
-		NET_FW_RULE_DIR_MAX = 3
+		NET_FW_RULE_DIR_OUT = 2
 	}
 
 	public interface INetFwRule
@@ -39,9 +36,7 @@ namespace NetFwTypeLib
 
 	public interface INetFwRules : IEnumerable
 	{
-		int Count { get; }
 		void Add(INetFwRule rule);
-		void Remove(string name);
 	}
 
 	public interface INetFwPolicy2
@@ -81,19 +76,9 @@ namespace NetFwTypeLib
 		{
 			private readonly List<INetFwRule> rules = new List<INetFwRule>();
 
-			public int Count
-			{
-				get { lock (this.rules) { return this.rules.Count; } }
-			}
-
 			public void Add(INetFwRule rule)
 			{
 				lock (this.rules) { this.rules.Add(rule); }
-			}
-
-			public void Remove(string name)
-			{
-				lock (this.rules) { this.rules.RemoveAll(r => r.Name == name); }
 			}
 
 			public IEnumerator GetEnumerator()

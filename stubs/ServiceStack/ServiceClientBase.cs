@@ -32,11 +32,6 @@ namespace ServiceStack.ServiceClient.Web
 
         public ICredentials Credentials { get; set; }
 
-        /// <summary>
-        /// Timeout of each request; null keeps HttpWebRequest's default.
-        /// </summary>
-        public TimeSpan? Timeout { get; set; }
-
         public abstract string ContentType { get; }
 
         public TResponse Get<TResponse>(IReturn<TResponse> request)
@@ -140,10 +135,6 @@ namespace ServiceStack.ServiceClient.Web
             var webRequest = (HttpWebRequest)WebRequest.Create(uri);
             webRequest.Method = httpMethod;
             webRequest.Accept = ContentType;
-            if (Timeout.HasValue)
-            {
-                webRequest.Timeout = (int)Timeout.Value.TotalMilliseconds;
-            }
 
             NetworkCredential credential = Credentials == null ? null : Credentials.GetCredential(webRequest.RequestUri, "Basic");
             if (credential != null)

@@ -13,10 +13,7 @@ namespace UPNPLib
 	{
 		public SsdpServiceController(string serviceName)
 		{
-			ServiceName = serviceName;
 		}
-
-		public string ServiceName { get; private set; }
 
 		public ServiceControllerStatus Status
 		{

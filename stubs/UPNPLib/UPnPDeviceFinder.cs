@@ -144,7 +144,7 @@ namespace UPNPLib
 					string documentUrl = "http://" + address + ":80/description.xml";
 					UPnPDevice device = ReadDevice(documentUrl);
 					bool matches = device != null && !string.IsNullOrEmpty(device.UniqueDeviceName) &&
-						(this.typeUri == "ssdp:all" || string.Equals(device.Type, this.typeUri, StringComparison.OrdinalIgnoreCase));
+						string.Equals(device.Type, this.typeUri, StringComparison.OrdinalIgnoreCase);
 
 					lock (this.syncLock)
 					{

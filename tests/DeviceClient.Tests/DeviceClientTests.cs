@@ -1,8 +1,6 @@
-using System;
 using System.Net;
-using System.Threading;
-using Garvevik.Types;
 using Garvevik.WebServiceModel;
+using Garvevik.Types;
 using ServiceStack.Plugins.ProtoBuf;
 using ServiceStack.ServiceClient.Web;
 using Xunit;
@@ -10,8 +8,9 @@ using Xunit;
 namespace DeviceClient.Tests
 {
     /// <summary>
-    /// Requests of each kind through the protobuf client to the device stand-in (encoder at
-    /// 127.0.0.2, decoder at 127.0.0.3), which stubs/DeviceStandIn/start.sh starts.
+    /// Error answers of the device (stand-in at 127.0.0.2 and 127.0.0.3, which
+    /// stubs/DeviceStandIn/start.sh starts) as the protobuf client surfaces them; the service's
+    /// job tests take the successful requests.
     /// </summary>
     public class DeviceClientTests
     {
@@ -33,60 +32,6 @@ namespace DeviceClient.Tests
         }
 
         [Fact]
-        public void GetContextWithZeroMarksGivesTheCompleteContext()
-        {
-            using (ProtoBufServiceClient client = new ProtoBufServiceClient(EncoderUri))
-            {
-                ContextRequestResponse response = client.Get(new ContextRequest());
-
-                Assert.True(response.Result.IsSuccess);
-                Assert.IsType<EncoderInfoData>(response.ContextData.Info);
-                Assert.IsType<EncoderSettingsData>(response.ContextData.Settings);
-                Assert.NotEmpty(response.ContextData.Statistics);
-                Assert.True(response.ContextData.General.BootMark > 0);
-            }
-        }
-
-        [Fact]
-        public void PutSettingsStartsAndStopsEncoding()
-        {
-            using (ProtoBufServiceClient client = Client(EncoderUri))
-            {
-                var settings = (EncoderSettingsData)client.Get(new ContextRequest()).ContextData.Settings;
-                try
-                {
-                    settings.Action = StreamAction.Start;
-                    SetSettingsRequestResponse started = client.Put<SetSettingsRequestResponse>(
-                        new SetSettingsRequest { DeviceSettings = settings, ExtraData = new DeviceSettingsExtraData() });
-
-                    Assert.True(started.Results.IsCompleteSuccess());
-                    Assert.Equal(EncoderState.Encoding, ((EncoderInfoData)started.ContextData.Info).State);
-                }
-                finally
-                {
-                    settings.Action = StreamAction.Stop;
-                    SetSettingsRequestResponse stopped = client.Put<SetSettingsRequestResponse>(
-                        new SetSettingsRequest { DeviceSettings = settings, ExtraData = new DeviceSettingsExtraData() });
-                    Assert.Equal(EncoderState.Ready, ((EncoderInfoData)stopped.ContextData.Info).State);
-                }
-            }
-        }
-
-        [Fact]
-        public void PostBeginAndEndFileUploadGiveASessionAndTheContext()
-        {
-            using (ProtoBufServiceClient client = Client(DecoderUri))
-            {
-                BeginFileUploadResponse begun = client.Post<BeginFileUploadResponse>(new BeginFileUpload());
-                EndFileUploadResponse ended = client.Post<EndFileUploadResponse>(new EndFileUpload { SessionKey = begun.SessionKey });
-
-                Assert.False(String.IsNullOrEmpty(begun.SessionKey));
-                Assert.True(ended.Results.IsCompleteSuccess());
-                Assert.IsType<DecoderInfoData>(ended.ContextData.ToContextData().Info);
-            }
-        }
-
-        [Fact]
         public void DeleteOfAMissingFileAnswersAFailureResult()
         {
             using (ProtoBufServiceClient client = Client(DecoderUri))
@@ -99,31 +44,6 @@ namespace DeviceClient.Tests
         }
 
         [Fact]
-        public void PatchAccessCodeChangesThePasswordTheDeviceChecks()
-        {
-            const string NewPassword = "changed-by-test";
-            using (ProtoBufServiceClient client = Client(EncoderUri))
-            {
-                Result changed = client.Patch<Result>(new SetUserAccessCodeRequest { Username = User, AccessCode = NewPassword });
-                try
-                {
-                    Assert.True(changed.IsSuccess);
-                    using (ProtoBufServiceClient newClient = Client(EncoderUri, NewPassword))
-                    {
-                        Assert.Equal(UserRole.Administrator, newClient.Get(new GetUserRoleRequest()).Role);
-                    }
-                }
-                finally
-                {
-                    using (ProtoBufServiceClient newClient = Client(EncoderUri, NewPassword))
-                    {
-                        newClient.Patch<Result>(new SetUserAccessCodeRequest { Username = User, AccessCode = Password });
-                    }
-                }
-            }
-        }
-
-        [Fact]
         public void WrongPasswordSurfacesAsWebServiceException401()
         {
             using (ProtoBufServiceClient client = Client(EncoderUri, "wrong"))
@@ -132,26 +52,6 @@ namespace DeviceClient.Tests
 
                 Assert.Equal(401, ex.StatusCode);
             }
-        }
-
-        [Fact]
-        public void GetAsyncCallsOnSuccessWithTheResponse()
-        {
-            ContextRequestResponse received = null;
-            Exception error = null;
-            using (var done = new ManualResetEvent(false))
-            using (ProtoBufServiceClient client = new ProtoBufServiceClient(DecoderUri))
-            {
-                client.GetAsync<ContextRequestResponse>(
-                    new ContextRequest(),
-                    response => { received = response; done.Set(); },
-                    (response, ex) => { error = ex; done.Set(); });
-
-                Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
-            }
-
-            Assert.Null(error);
-            Assert.IsType<DecoderSettingsData>(received.ContextData.Settings);
         }
     }
 }
