@@ -103,6 +103,28 @@ namespace Matrox.Utilities.Tests
 		}
 
 		[Fact]
+		public void WebUserIsTheNameOnTheFirstLineOfTheCredentialsFile()
+		{
+			string path = DeviceHelper.ApacheCredentialsFilePath;
+			if (File.Exists(path))
+			{
+				return;
+			}
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			try
+			{
+				File.WriteAllText(path, "operator:$apr1$hash\nsecond:$apr1$other\n");
+				Assert.Equal("operator", DeviceHelper.GetExistingWebUsername());
+				File.WriteAllText(path, ":nouser\n");
+				Assert.Null(DeviceHelper.GetExistingWebUsername());
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
 		public void LogMessagesAreAppendedWithTheirSource()
 		{
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "test.log");
