@@ -7,6 +7,8 @@ namespace Garvevik.WebReferences.DeviceWebServiceReference {
     using System.Web.Services.Protocols;
     using System.Xml.Serialization;
     using System.ComponentModel;
+    // The Encoder reference holds the fullest copy of VideoMode; DisplayParameters here uses it.
+    using VideoMode = Garvevik.WebReferences.EncoderWebServiceReference.VideoMode;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.18046")]
