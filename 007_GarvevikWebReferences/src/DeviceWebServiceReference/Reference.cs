@@ -7,8 +7,14 @@ namespace Garvevik.WebReferences.DeviceWebServiceReference {
     using System.Web.Services.Protocols;
     using System.Xml.Serialization;
     using System.ComponentModel;
-    // The Encoder reference holds the fullest copy of VideoMode; DisplayParameters here uses it.
+    // The Encoder reference holds the fullest copy of these wire types; DisplayParameters here uses them.
     using VideoMode = Garvevik.WebReferences.EncoderWebServiceReference.VideoMode;
+    using VideoOutPort = Garvevik.WebReferences.EncoderWebServiceReference.VideoOutPort;
+    using Scaling = Garvevik.WebReferences.EncoderWebServiceReference.Scaling;
+    using Pivot = Garvevik.WebReferences.EncoderWebServiceReference.Pivot;
+    using Flip = Garvevik.WebReferences.EncoderWebServiceReference.Flip;
+    using PresentDisplayParameters = Garvevik.WebReferences.EncoderWebServiceReference.PresentDisplayParameters;
+    using ProcAmpPresence = Garvevik.WebReferences.EncoderWebServiceReference.ProcAmpPresence;
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.18046")]
