@@ -214,6 +214,10 @@ namespace ValtaNix.Service
 
             lock (pe)
             {
+                // The ping is over before DeviceLost is raised, so a handler that removes the device
+                // does not cancel it.
+                pe.PingInProgress = false;
+
                 // Success clears both counters, which restarts the slow cadence and re-arms
                 // DeviceLost. A ping that failed with an error has no reply and counts as failed.
                 if (args.Error == null && args.Reply != null && args.Reply.Status == IPStatus.Success)
@@ -237,8 +241,6 @@ namespace ValtaNix.Service
                             eh.Invoke(this, new DeviceSerialEventArgs(pe.SerialNumber));
                     }
                 }
-
-                pe.PingInProgress = false;
             }
         }
 

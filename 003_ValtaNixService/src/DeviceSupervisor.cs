@@ -53,6 +53,10 @@ namespace ValtaNix.Service
         /// a different subnet. Serial numbers are retrieved when contacting.
         /// </summary>
         private List<DeviceContextMonitor> unknownDevContextMonitors = new List<DeviceContextMonitor>();
+        /// <summary>
+        /// Unknown-device monitors whose next failure is reported: each ContactDevice call reports one failure.
+        /// </summary>
+        private HashSet<DeviceContextMonitor> contactFailuresToReport = new HashSet<DeviceContextMonitor>();
 
         /// <summary>
         /// Instantiate all necessary components of the device subsystem provided.
@@ -183,7 +187,7 @@ namespace ValtaNix.Service
                             // The new monitor stays in the unknown list until its first context
                             // reports a serial; the ContextRetrieved handler then moves it into
                             // the serial map.
-                            this.unknownDevContextMonitors.Add(new DeviceContextMonitor(deviceSerial, deviceAddress));
+                            this.unknownDevContextMonitors.Add(unknownDevCtxMon = new DeviceContextMonitor(deviceSerial, deviceAddress));
                         }
                         finally
                         {
@@ -193,6 +197,17 @@ namespace ValtaNix.Service
                     else
                     {
                         Log.WarnFormat("[Discovery] ContactDevice: {0} already monitored for an unknown device", unknownDevCtxMon.Address);
+                    }
+
+                    // Still under the upgradeable lock, so the monitor's first failure waits for this.
+                    this.devContextMonitorsLockSlim.EnterWriteLock();
+                    try
+                    {
+                        this.contactFailuresToReport.Add(unknownDevCtxMon);
+                    }
+                    finally
+                    {
+                        this.devContextMonitorsLockSlim.ExitWriteLock();
                     }
                 }
             }
@@ -418,20 +433,21 @@ namespace ValtaNix.Service
 
         /// <summary>
         /// Event handler called when a context monitor failed to get a device context. Only an address
-        /// that has not given a context yet (as ContactDevice leaves it) counts as a failed contact.
+        /// that has not given a context yet (as ContactDevice leaves it) counts as a failed contact,
+        /// reported once for each ContactDevice call.
         /// </summary>
         private void DeviceContextMonitor_ContactFailed(object sender, EventArgs e)
         {
             DeviceContextMonitor ctxMonitor = sender as DeviceContextMonitor;
             bool isUnknownDevice;
-            this.devContextMonitorsLockSlim.EnterReadLock();
+            this.devContextMonitorsLockSlim.EnterWriteLock();
             try
             {
-                isUnknownDevice = this.unknownDevContextMonitors.Contains(ctxMonitor);
+                isUnknownDevice = this.unknownDevContextMonitors.Contains(ctxMonitor) && this.contactFailuresToReport.Remove(ctxMonitor);
             }
             finally
             {
-                this.devContextMonitorsLockSlim.ExitReadLock();
+                this.devContextMonitorsLockSlim.ExitWriteLock();
             }
             if (isUnknownDevice)
             {

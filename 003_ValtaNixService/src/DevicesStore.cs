@@ -508,7 +508,7 @@ namespace ValtaNix.Service {
 			}
 		}
 
-		private void SaveDeviceStore(object sender, ElapsedEventArgs e) {
+		internal void SaveDeviceStore(object sender, ElapsedEventArgs e) {
 			// load local ref collection
 			this.devicesLockSlim.EnterReadLock();
 			CompleteDeviceInfo[] knownDevices;

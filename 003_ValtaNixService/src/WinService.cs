@@ -36,6 +36,7 @@ namespace ValtaNix.Service
 
 		private ServiceDeviceController controller;
 		private DeviceSupervisor supervisor;
+		private DevicesStore store;
 		private DeviceControllerRemoteFactory remoteFactory;
 		private IpcChannel channel;
 
@@ -68,11 +69,11 @@ namespace ValtaNix.Service
 			KnownDeviceArray knownDevices = new KnownDeviceArray();
 			knownDevices.Load();
 
-			DevicesStore store = new DevicesStore(knownDevices);
+			this.store = new DevicesStore(knownDevices);
 			UpnpMonitor upnpMonitor = new UpnpMonitor();
-			DevicePinger pinger = new DevicePinger(store);
+			DevicePinger pinger = new DevicePinger(this.store);
 			this.controller = new ServiceDeviceController();
-			this.supervisor = new DeviceSupervisor(store, upnpMonitor, pinger, this.controller);
+			this.supervisor = new DeviceSupervisor(this.store, upnpMonitor, pinger, this.controller);
 			WinService.DeviceController = this.controller;
 
 			// Clients call with their own identity and subscribe to events, so anyone may connect and
@@ -112,8 +113,11 @@ namespace ValtaNix.Service
 			if (this.supervisor != null)
 			{
 				this.supervisor.Stop();
+				// The store's timer saves only every SaveDeviceStoreInterval: what changed since is saved now.
+				this.store.SaveDeviceStore(null, null);
 				this.supervisor.Dispose();
 				this.supervisor = null;
+				this.store = null;
 			}
 
 			// Its upload-progress thread is a foreground thread: without this the process does not end.

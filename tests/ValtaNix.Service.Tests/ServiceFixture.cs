@@ -31,7 +31,8 @@ namespace ValtaNix.Service.Tests
             string configPath = Path.Combine(this.binDir, "ValtaNix.Service.exe.config");
             XDocument config = XDocument.Load(configPath);
             config.Descendants("add").Single(e => (string)e.Attribute("key") == "UpnpDeviceAddresses").SetAttributeValue("value", "127.0.0.3 127.0.0.4");
-            config.Descendants("setting").Single(e => (string)e.Attribute("name") == "SaveDeviceStoreInterval").Element("value").Value = "1000";
+            // An hour: while the tests run, only a stop of the service saves the device store.
+            config.Descendants("setting").Single(e => (string)e.Attribute("name") == "SaveDeviceStoreInterval").Element("value").Value = "3600000";
             config.Save(configPath);
             File.Delete(FileLocations.DevicesStoreXmlFilePath);
             this.Start();
@@ -129,7 +130,7 @@ namespace ValtaNix.Service.Tests
             }
         }
 
-        private static void Run(string file, string arguments)
+        public static void Run(string file, string arguments)
         {
             using (Process process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false }))
             {

@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using ValtaNix.Core;
 using Xunit;
 
@@ -83,22 +85,24 @@ namespace ValtaNix.Service.Tests
         }
 
         [Fact]
-        public void ContactingAnAddressNothingAnswers_RaisesDeviceContactFailedFromOneMonitor()
+        public void ContactingAnAddressNothingAnswers_RaisesDeviceContactFailedOnceForEachTry()
         {
             var failed = new BlockingCollection<IPAddress>();
             EventHandler<IPAddressEventArgs> handler = (s, e) => failed.Add(e.Address);
             this.Controller.DeviceContactFailed += handler;
             try
             {
-                // Two requests for one address (each call brings its own IPAddress instance) share one monitor.
-                this.Controller.TryContactDevice(IPAddress.Parse("127.0.0.9"));
                 this.Controller.TryContactDevice(IPAddress.Parse("127.0.0.9"));
 
                 IPAddress address;
                 Assert.True(failed.TryTake(out address, TimeSpan.FromSeconds(20)), "no DeviceContactFailed");
                 Assert.Equal(IPAddress.Parse("127.0.0.9"), address);
                 System.Threading.Thread.Sleep(5000);
-                Assert.InRange(failed.Count, 1, 3);
+                Assert.Empty(failed);
+
+                // The later request (its own IPAddress instance) finds the same monitor, which tries again.
+                this.Controller.TryContactDevice(IPAddress.Parse("127.0.0.9"));
+                Assert.True(failed.TryTake(out address, TimeSpan.FromSeconds(20)), "a later try is not reported");
             }
             finally
             {
@@ -129,6 +133,47 @@ namespace ValtaNix.Service.Tests
                 {
                     standIn.Kill();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Needs root and iproute2: the device stand-in answers on a spare address of this machine's subnet, added to
+        /// lo and deleted again, so that it stops answering ping (every 127.x address answers).
+        /// </summary>
+        [Fact]
+        public void DeviceLostByPing_IsMarkedLostAndTheServiceKeepsRunning()
+        {
+            UnicastIPAddressInformation local = NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses)
+                .First(u => u.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(u.Address));
+            uint broadcast = Matrox.Utilities.IPAddressHelper.IPAddressToValue(local.Address) | ~Matrox.Utilities.IPAddressHelper.IPAddressToValue(local.IPv4Mask);
+            IPAddress spare = Enumerable.Range(1, 20).Select(i => new IPAddress(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int)(broadcast - i)))))
+                .First(a => !Matrox.Utilities.IPAddressHelper.IsIPAddressInUse(a));
+            string dir = Path.Combine(Path.GetTempPath(), "valtanix-ping-device");
+            Directory.CreateDirectory(Path.Combine(dir, "failsafe"));
+            ServiceFixture.Run("ip", "addr add " + spare + "/32 dev lo");
+            var standIn = Process.Start(new ProcessStartInfo("dotnet",
+                "\"" + Path.Combine(FtpRoot, "app", "DeviceStandIn.dll") + "\" encoder=" + spare + " decoder=127.0.0.6 " +
+                "encoderSerial=E0000006 decoderSerial=D0000006 encoderFtpRoot=" + dir + " decoderFtpRoot=" + dir) { UseShellExecute = false });
+            try
+            {
+                Assert.True(ServiceFixture.WaitFor(() => Matrox.Utilities.IPAddressHelper.IsIPAddressInUse(spare), 10));
+                this.Controller.TryContactDevice(spare);
+                Encoder lost = this.service.Accessible<Encoder>("E0000006");
+                standIn.Kill();
+                ServiceFixture.Run("ip", "addr del " + spare + "/32 dev lo");
+
+                Assert.True(ServiceFixture.WaitFor(() => this.service.Find<Encoder>("E0000006").Accessibility == DeviceAccessibility.Lost, 40));
+                Assert.True(this.Controller.RemoveDevice(lost).IsSuccess);
+                Assert.True(ServiceFixture.WaitFor(() => this.service.Find<Encoder>("E0000006") == null, 10));
+            }
+            finally
+            {
+                if (!standIn.HasExited)
+                {
+                    standIn.Kill();
+                }
+
+                ServiceFixture.Run("ip", "addr del " + spare + "/32 dev lo");
             }
         }
 
@@ -271,16 +316,18 @@ namespace ValtaNix.Service.Tests
         }
 
         [Fact]
-        public void KnownDevices_AreKeptAcrossARestart()
+        public void KnownDevices_AreKeptAcrossARestartAndARemovalToo()
         {
             this.service.Encoder();
-            Assert.True(ServiceFixture.WaitFor(() => File.Exists(FileLocations.DevicesStoreXmlFilePath) &&
-                File.ReadAllText(FileLocations.DevicesStoreXmlFilePath).Contains(ServiceFixture.EncoderSerial), 10));
 
             this.service.Restart();
 
             Assert.NotNull(this.service.Find<Encoder>(ServiceFixture.EncoderSerial));
-            this.service.Accessible<Encoder>(ServiceFixture.EncoderSerial);
+            Assert.True(this.Controller.RemoveDevice(this.service.Accessible<Encoder>(ServiceFixture.EncoderSerial)).IsSuccess);
+
+            this.service.Restart();
+
+            Assert.Null(this.service.Find<Encoder>(ServiceFixture.EncoderSerial));
         }
     }
 }
