@@ -1,12 +1,13 @@
 namespace ValtaNix.Core
 {
     /// <summary>
-    /// Identify what a device is asked to do with its stream
+    /// Identify what a device is asked to do with its stream: an encoder starts with Start, a decoder with Play
     /// </summary>
     public enum StreamAction
     {
         Stop,
-        Start
+        Start,
+        Play
     }
 
     /// <summary>

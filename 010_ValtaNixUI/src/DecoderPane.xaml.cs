@@ -249,7 +249,7 @@ namespace ValtaNix.UI
             DecoderSettingsData uiDecoderDevice = editableSettings.UiWorkingSettings.CoreDeviceSettings as DecoderSettingsData;
             // The Start action is set on the working copy's core settings, so InternalApply clones
             // it together with the user's pending edits.
-            uiDecoderDevice.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Start;
+            uiDecoderDevice.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Play;
             this.InternalApply();
             SplashScreenControl.Close();
 

@@ -18,7 +18,7 @@ namespace ValtaNix.UI
 
         private void StartButton_Click(object sender, RoutedEventArgs e)
         {
-            Run(() => (DataContext as UIMultiDecoderDetails).SetStreamAction(StreamAction.Start), "DeviceStartStopFailed");
+            Run(() => (DataContext as UIMultiDecoderDetails).SetStreamAction(StreamAction.Play), "DeviceStartStopFailed");
         }
 
         private void StopButton_Click(object sender, RoutedEventArgs e)

@@ -580,7 +580,7 @@ namespace ValtaNix.UI
         public static readonly DependencyProperty ActionProperty =
           DependencyProperty.Register("Action",
           typeof(StreamAction), typeof(UIEncoderSettings),
-          new PropertyMetadata(StreamAction.Start, OnActionChanged));
+          new PropertyMetadata(StreamAction.Play, OnActionChanged));
         /// <summary>
         /// Get OR Set the current stream action for a device
         /// </summary>

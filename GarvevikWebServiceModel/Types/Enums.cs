@@ -62,7 +62,8 @@ namespace Garvevik.Types
     public enum StreamAction
     {
         Stop,
-        Start
+        Start,
+        Play
     }
 
     public enum DecodeStreamId

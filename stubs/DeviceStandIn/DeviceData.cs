@@ -31,7 +31,7 @@ namespace DeviceStandIn
                 StreamAction action;
                 var decoderSettings = (DecoderSettingsData)settings;
                 return decoderSettings.ActionByStreamId != null &&
-                    decoderSettings.ActionByStreamId.TryGetValue(DecodeStreamId.Stream1, out action) && action == StreamAction.Start;
+                    decoderSettings.ActionByStreamId.TryGetValue(DecodeStreamId.Stream1, out action) && action == StreamAction.Play;
             }
         }
 

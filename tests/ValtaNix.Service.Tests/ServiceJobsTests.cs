@@ -197,24 +197,23 @@ namespace ValtaNix.Service.Tests
         }
 
         [Fact]
-        public void DecoderApply_StopsDecodingAndRefusesAStreamStart()
+        public void DecoderApply_StartsDecodingWithPlayAndStopsIt()
         {
-            Decoder decoder = this.service.Decoder();
-            DecoderSettingsData settings = decoder.DecoderSettings;
-            settings.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Stop;
-            settings.FailsafeDelay = settings.FailsafeDelay + 1;
-
-            Assert.True(this.Controller.Apply(decoder, settings, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
-            Assert.True(ServiceFixture.WaitFor(() =>
+            foreach (StreamAction action in new[] { StreamAction.Play, StreamAction.Stop })
             {
-                DecoderSettingsData now = this.service.Find<Decoder>(ServiceFixture.DecoderSerial).DecoderSettings;
-                return now.FailsafeDelay == settings.FailsafeDelay && now.ActionByStreamId[DecodeStreamId.Stream1] == StreamAction.Stop;
-            }, 20));
+                Decoder decoder = this.service.Decoder();
+                DecoderSettingsData settings = decoder.DecoderSettings;
+                settings.ActionByStreamId[DecodeStreamId.Stream1] = action;
+                settings.FailsafeDelay = settings.FailsafeDelay + 1;
 
-            // The firmware cannot start a decoder stream: the controller refuses it before the device is called.
-            settings.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Start;
-            ResultCollection refused = this.Controller.Apply(decoder, settings, ServiceFixture.User, ServiceFixture.Pw());
-            Assert.Equal(ResultValue.InvalidParameters, refused.Single().Value);
+                Assert.True(this.Controller.Apply(decoder, settings, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
+                Assert.True(ServiceFixture.WaitFor(() =>
+                {
+                    Decoder now = this.service.Find<Decoder>(ServiceFixture.DecoderSerial);
+                    return now.DecoderSettings.FailsafeDelay == settings.FailsafeDelay &&
+                        (now.DecoderInfo.State == DecoderState.Decoding) == (action == StreamAction.Play);
+                }, 20));
+            }
         }
 
         [Fact]
