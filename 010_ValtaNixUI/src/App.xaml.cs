@@ -44,9 +44,9 @@ namespace ValtaNix.UI
             if (!createdNew)
             {
                 // Another instance is running: leave without opening the main window.
+                // Shutdown() would only queue the exit, and WPF would still build the StartupUri window.
                 mutex.Dispose();
-                this.StartupUri = null;
-                this.Shutdown();
+                System.Environment.Exit(0);
                 return;
             }
 
