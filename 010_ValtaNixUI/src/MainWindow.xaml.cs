@@ -65,14 +65,14 @@ namespace ValtaNix.UI
                 Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
                 this.model = new UIModel(Dispatcher, deviceController);
 
-                // prompt for password on first time
+                // prompt for password on first time, again until one is stored
                 bool firstTime;
                 using (var u = UserPersistedInfo.Load())
                 {
                     // Load returning null means no admin password has been stored yet.
                     firstTime = (u == null); // no admin password yet set
                 }
-                if (firstTime)
+                while (firstTime)
                 {
                     var dlg = new PasswordWindow
                     {
@@ -80,6 +80,10 @@ namespace ValtaNix.UI
                         Model = this.model
                     };
                     dlg.ShowDialog();
+                    using (var u = UserPersistedInfo.Load())
+                    {
+                        firstTime = (u == null);
+                    }
                 }
             }
             else

@@ -48,6 +48,8 @@ namespace ValtaNix.UI
         {
             this.textBlockInstruction.Text = App.LoadString(this.IsFirstTime ? "Password.SetFirstTime" : "Password.Change");
             this.stackPanelCurrentPassword.Visibility = this.IsFirstTime ? Visibility.Collapsed : Visibility.Visible;
+            // The first time, the window is left only with a password set (MainWindow shows it again until one is stored).
+            this.buttonCancel.Visibility = this.IsFirstTime ? Visibility.Collapsed : Visibility.Visible;
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
