@@ -8,8 +8,8 @@ using ValtaNix.Core;
 namespace ValtaNix.UI
 {
     /// <summary>
-    /// Interaction logic for UpdatePasswordWindow.xaml: changes the admin password on the given
-    /// devices through UIModel.ChangePasswordOnDevices.
+    /// Interaction logic for UpdatePasswordWindow.xaml: sets the program's stored admin password
+    /// (the one it calls the devices with) on the given devices through UIModel.ChangePasswordOnDevices.
     /// </summary>
     internal partial class UpdatePasswordWindow : DXWindow
     {
@@ -41,17 +41,16 @@ namespace ValtaNix.UI
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (this.passwordBoxNew.Password.Length == 0 || this.passwordBoxNew.Password != this.passwordBoxConfirm.Password)
+            char[] currentPassword = this.passwordBoxCurrent.Password.ToCharArray();
+            char[] newPassword;
+            using (UserCredentials stored = UserPersistedInfo.Load())
             {
-                UIHelper.ShowMessage(App.LoadString("DialogErrorTitle"), App.LoadString("Password.Mismatch"), null, UIHelper.ImageSourceError, this);
-                return;
+                newPassword = (char[])stored.Password.Clone();
             }
 
-            char[] currentPassword = this.passwordBoxCurrent.Password.ToCharArray();
-            char[] newPassword = this.passwordBoxNew.Password.ToCharArray();
-
             SplashScreenControl.Show<IndeterminateProgressSplashScreen>();
-            PasswordChangeResults results = this.Model.ChangePasswordOnDevices(this.Devices.ToList(), ref currentPassword, ref newPassword, true, false);
+            // Devices that already answer to the stored password are left as they are.
+            PasswordChangeResults results = this.Model.ChangePasswordOnDevices(this.Devices.ToList(), ref currentPassword, ref newPassword, true, true);
             SplashScreenControl.Close();
 
             Array.Clear(currentPassword, 0, currentPassword.Length);
