@@ -665,9 +665,8 @@ namespace ValtaNix.UI
                         try
                         {
                             Process process = new Process();
-                            // The launcher path is built from the current working directory, not
-                            // from the executable's folder.
-                            process.StartInfo.FileName = Environment.CurrentDirectory + "\\ValtaNix.Service.Launcher.exe";
+                            // The launcher is built beside ValtaNix.UI.exe.
+                            process.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ValtaNix.Service.Launcher.exe");
                             process.StartInfo.CreateNoWindow = true;
                             // Shell execute lets the launcher ask for the elevation it needs to
                             // start a service.
