@@ -65,14 +65,14 @@ namespace ValtaNix.UI
                 Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
                 this.model = new UIModel(Dispatcher, deviceController);
 
-                // prompt for password on first time
+                // prompt for password on first time, again until one is stored
                 bool firstTime;
                 using (var u = UserPersistedInfo.Load())
                 {
                     // Load returning null means no admin password has been stored yet.
                     firstTime = (u == null); // no admin password yet set
                 }
-                if (firstTime)
+                while (firstTime)
                 {
                     var dlg = new PasswordWindow
                     {
@@ -80,6 +80,10 @@ namespace ValtaNix.UI
                         Model = this.model
                     };
                     dlg.ShowDialog();
+                    using (var u = UserPersistedInfo.Load())
+                    {
+                        firstTime = (u == null);
+                    }
                 }
             }
             else
@@ -661,9 +665,8 @@ namespace ValtaNix.UI
                         try
                         {
                             Process process = new Process();
-                            // The launcher path is built from the current working directory, not
-                            // from the executable's folder.
-                            process.StartInfo.FileName = Environment.CurrentDirectory + "\\ValtaNix.Service.Launcher.exe";
+                            // The launcher is built beside ValtaNix.UI.exe.
+                            process.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ValtaNix.Service.Launcher.exe");
                             process.StartInfo.CreateNoWindow = true;
                             // Shell execute lets the launcher ask for the elevation it needs to
                             // start a service.
