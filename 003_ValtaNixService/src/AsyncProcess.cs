@@ -6,6 +6,8 @@ using CommCommon = Garvevik.Common;
 using Matrox.Utilities;
 using Garvevik.Decoder.Common;
 using Garvevik.Encoder.Common;
+using DecodingSettings = Garvevik.WebReferences.DecoderWebServiceReference.DecodingSettings;
+using Matrox.AuditEntry;
 
 namespace ValtaNix.Service
 {
@@ -373,7 +375,7 @@ namespace ValtaNix.Service
         /// </summary>
         /// <param name="deviceSerial">device serial</param>
         /// <param name="info">encoding information</param>
-        Garvevik.Common.Result GetEncodingInfo(string deviceSerial, out EncodingInfo info);
+        Garvevik.Common.Result GetEncodingInfo(string deviceSerial, out Garvevik.Encoder.Common.EncodingInfo info);
 
         /// <summary>
         /// Start the encoding streaming

@@ -4,13 +4,6 @@ using System.Runtime.Remoting;
 
 namespace ValtaNix.Service
 {
-	[Serializable]
-	public class BasicDeviceEventArgs :	EventArgs
-	{
-		public BasicDeviceEventArgs( BasicDeviceInfo device )	{ Device=device; }
-		public BasicDeviceInfo	Device { get; private set; }
-	}
-
 	public abstract class BaseUPnPMonitorServer : MarshalByRefObject
 	{
 		public const string ServiceID = "urn:upnp-org:serviceId:GarvevikUpnpService";

@@ -1,4 +1,3 @@
-using Granados.SSH2;
 using Garvevik.Decoder;
 using Garvevik.Encoder;
 using System;
