@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using System.Windows;
 
-using Utilities;
-
 using open = Garvevik.Common;
 using dec = Garvevik.Decoder.Common;
 using pos = ValtaNix.Core;
@@ -257,13 +255,13 @@ namespace ValtaNix.UI {
                 RenderDelay = this.workingParams.RenderDelay;
                 Latency = this.workingParams.Latency;
                 MaxLateness = this.workingParams.MaxLateness;
-                // Any protocol other than Multicast is shown as UDP unicast. The reverse mapping
+                // Any protocol other than UdpMulticast is shown as UDP unicast. The reverse mapping
                 // in OnStreamingProtocolChanged matches this.
                 switch (this.workingParams.StreamProtocol) {
-                    case open.GarvevikTypes.StreamingProtocol.Multicast:
+                    case open.GarvevikTypes.StreamingProtocol.UdpMulticast:
                         StreamingProtocol = SupportedStreamingProtocols.UdpMulticast;
                         break;
-                    case open.GarvevikTypes.StreamingProtocol.Unicast:
+                    case open.GarvevikTypes.StreamingProtocol.UdpUnicast:
                     default:
                         StreamingProtocol = SupportedStreamingProtocols.UdpUnicast;
                         break;
@@ -364,15 +362,15 @@ namespace ValtaNix.UI {
         private static void OnStreamingProtocolChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             UIDecodingParameters uip = d as UIDecodingParameters;
             if (uip.internalUpdate == false) {
-                // Any value other than UdpMulticast is stored as Unicast.
+                // Any value other than UdpMulticast is stored as UdpUnicast.
                 SupportedStreamingProtocols sp = (SupportedStreamingProtocols) e.NewValue;
                 switch (sp) {
                     case SupportedStreamingProtocols.UdpMulticast:
-                        uip.workingParams.StreamProtocol = open.GarvevikTypes.StreamingProtocol.Multicast;
+                        uip.workingParams.StreamProtocol = open.GarvevikTypes.StreamingProtocol.UdpMulticast;
                         break;
                     case SupportedStreamingProtocols.UdpUnicast:
                     default:
-                        uip.workingParams.StreamProtocol = open.GarvevikTypes.StreamingProtocol.Unicast;
+                        uip.workingParams.StreamProtocol = open.GarvevikTypes.StreamingProtocol.UdpUnicast;
                         break;
                 }
                 uip.IsDirty = true;

@@ -120,13 +120,4 @@ namespace ValtaNix.UI
         BetterSpeed
        ,BetterQuality
     }
-
-    /// <summary>
-    /// Starts at 1, so the default value 0 is not a named member.
-    /// </summary>
-    enum SupportedStreamingProtocols
-    {
-        UdpUnicast = 1,
-        UdpMulticast = 2
-    }
 }
