@@ -26,6 +26,13 @@ namespace Garvevik.Common
         MonitoredProcessState processState;
         static private int    binarySize = -1;
 
+        /// <summary>
+        /// The name is held inline as a fixed 128-byte buffer, like FriendlyNameAuditEntry's names,
+        /// so the record's bytes carry the name itself.
+        /// </summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 128)]
+        private byte[] processName = new byte[128];
+
         public const int Id = 4;
         #endregion
 
@@ -51,8 +58,8 @@ namespace Garvevik.Common
 
         public string ProcessName
         {
-            get;
-            private set;
+            get { return UnicodeHelper.GetString(processName); }
+            private set { UnicodeHelper.GetBytes(value, processName); }
         }
 
         public long Timestamp

@@ -76,6 +76,19 @@ namespace Garvevik.Common.Tests
         }
 
         [Fact]
+        public void WatchdogRecordKeepsItsProcessNameInItsBytes()
+        {
+            var date = new DateTime(2014, 5, 6);
+            byte[] data = MarshalHelp.FromManaged(new WatchdogAuditEntry(MonitoredProcessState.Hung, "decoderd", date));
+
+            // Another record with the same values gives the same bytes: nothing in them points into this process.
+            Assert.Equal(data, MarshalHelp.FromManaged(new WatchdogAuditEntry(MonitoredProcessState.Hung, "decoderd", date)));
+            var copy = (WatchdogAuditEntry)WatchdogAuditEntry.RecreateObjectFromBinary(data);
+            Assert.Equal("decoderd", copy.ProcessName);
+            Assert.Equal(date.Ticks, copy.Timestamp);
+        }
+
+        [Fact]
         public void ParameterRecordsCompareByValueDownToNestedFields()
         {
             var entry = new DisplayParametersAuditEntry(Display());
