@@ -570,9 +570,44 @@ namespace DevExpress.Xpf.Editors
     }
 
     /// <summary>
-    /// A plain slider.
+    /// A slider (Value, Minimum, Maximum). With StyleSettings a TrackBarRangeStyleSettings its value
+    /// is the range SelectionStart-SelectionEnd, shown as the slider's selection; the thumb moves the
+    /// nearer end of the range.
     /// </summary>
     public class TrackBarEdit : Slider
+    {
+        public static readonly DependencyProperty StyleSettingsProperty =
+            DependencyProperty.Register("StyleSettings", typeof(TrackBarStyleSettings), typeof(TrackBarEdit),
+                new PropertyMetadata(null, (d, e) => ((Slider)d).IsSelectionRangeEnabled = e.NewValue is TrackBarRangeStyleSettings));
+
+        public TrackBarStyleSettings StyleSettings
+        {
+            get { return (TrackBarStyleSettings)this.GetValue(StyleSettingsProperty); }
+            set { this.SetValue(StyleSettingsProperty, value); }
+        }
+
+        protected override void OnValueChanged(double oldValue, double newValue)
+        {
+            base.OnValueChanged(oldValue, newValue);
+            if (this.IsSelectionRangeEnabled)
+            {
+                bool nearerStart = Math.Abs(newValue - this.SelectionStart) <= Math.Abs(newValue - this.SelectionEnd);
+                this.SetCurrentValue(nearerStart ? SelectionStartProperty : SelectionEndProperty, newValue);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The operation mode of a TrackBarEdit.
+    /// </summary>
+    public class TrackBarStyleSettings
+    {
+    }
+
+    /// <summary>
+    /// The range mode of a TrackBarEdit.
+    /// </summary>
+    public class TrackBarRangeStyleSettings : TrackBarStyleSettings
     {
     }
 
