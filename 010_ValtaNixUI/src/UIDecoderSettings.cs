@@ -7,7 +7,8 @@ namespace ValtaNix.UI
 {
     /// <summary>
     /// Decoder settings view model: the decoding source and stream address of the first stream,
-    /// the fail-safe use, the viewport and the RS-232 TCP port.
+    /// the fail-safe use, the output port, the viewport and the RS-232 TCP port. The base class's
+    /// output editors show the decoder's own video output (DecoderVideoOut).
     /// </summary>
     internal class UIDecoderSettings : UIDeviceSettings
     {
@@ -26,6 +27,10 @@ namespace ValtaNix.UI
         public static readonly DependencyProperty FailsafeDelayProperty =
             DependencyProperty.Register("FailsafeDelay", typeof(int), typeof(UIDecoderSettings),
             new PropertyMetadata(0, OnFailsafeDelayChanged));
+
+        public static readonly DependencyProperty DisplayOutputPortInUseProperty =
+            DependencyProperty.Register("DisplayOutputPortInUse", typeof(DisplayOutputPort), typeof(UIDecoderSettings),
+            new PropertyMetadata(DisplayOutputPort.None, OnDisplayOutputPortInUseChanged));
 
         /// <summary>
         /// The viewport and the decoder's RS-232 TCP port have no place in the core decoder
@@ -87,6 +92,15 @@ namespace ValtaNix.UI
             set { SetValue(FailsafeDelayProperty, value); }
         }
 
+        /// <summary>
+        /// Gets or sets the output port in use, one of UIDecoder.DecoderOutputPorts (None or Hdmi).
+        /// </summary>
+        public DisplayOutputPort DisplayOutputPortInUse
+        {
+            get { return (DisplayOutputPort)GetValue(DisplayOutputPortInUseProperty); }
+            set { SetValue(DisplayOutputPortInUseProperty, value); }
+        }
+
         public int ViewPortLeftSide
         {
             get { return (int)GetValue(ViewPortLeftSideProperty); }
@@ -109,6 +123,11 @@ namespace ValtaNix.UI
         {
             get { return (int)GetValue(Rs232TcpPortProperty); }
             set { SetValue(Rs232TcpPortProperty, value); }
+        }
+
+        protected override VideoOutData VideoOut
+        {
+            get { return CoreDecoderSettings.DecoderVideoOut; }
         }
 
         public override void SyncControls()
@@ -160,6 +179,7 @@ namespace ValtaNix.UI
             StreamAddress = CoreDecoderSettings.StreamDataByStreamId.TryGetValue(DecodeStreamId.Stream1, out stream) ? stream.StreamAddress : string.Empty;
             EnableFailsafe = CoreDecoderSettings.EnableFailsafe;
             FailsafeDelay = CoreDecoderSettings.FailsafeDelay;
+            DisplayOutputPortInUse = VideoOut.Enable ? DisplayOutputPort.Hdmi : DisplayOutputPort.None;
             SyncMatchingDecodingSource();
             internalUpdate = false;
         }
@@ -201,6 +221,16 @@ namespace ValtaNix.UI
             if (settings.internalUpdate == false)
             {
                 settings.CoreDecoderSettings.FailsafeDelay = (int)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnDisplayOutputPortInUseChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDecoderSettings;
+            if (settings.internalUpdate == false)
+            {
+                settings.VideoOut.Enable = (DisplayOutputPort)e.NewValue == DisplayOutputPort.Hdmi;
                 settings.SignalSettingsChangedEvent();
             }
         }

@@ -8,8 +8,8 @@ namespace ValtaNix.UI
 {
     /// <summary>
     /// Base of the settings view models: wraps a copy of the core settings, shows the settings all
-    /// devices share (name and network) as dependency properties, writes the user's changes into
-    /// the core settings and signals them through DeviceSettingsChanged.
+    /// devices share (name, network, video output and HDMI audio) as dependency properties, writes
+    /// the user's changes into the core settings and signals them through DeviceSettingsChanged.
     /// </summary>
     internal abstract class UIDeviceSettings : DependencyObject
     {
@@ -36,6 +36,38 @@ namespace ValtaNix.UI
         public static readonly DependencyProperty NetworkLinkConfigurationProperty =
             DependencyProperty.Register("NetworkLinkConfiguration", typeof(NetworkLinkConfiguration), typeof(UIDeviceSettings),
             new PropertyMetadata(NetworkLinkConfiguration.Automatic, OnNetworkLinkConfigurationChanged));
+
+        public static readonly DependencyProperty VideoOutForceModeProperty =
+            DependencyProperty.Register("VideoOutForceMode", typeof(bool), typeof(UIDeviceSettings),
+            new PropertyMetadata(false, OnVideoOutForceModeChanged));
+
+        public static readonly DependencyProperty VideoOutModeProperty =
+            DependencyProperty.Register("VideoOutMode", typeof(VideoParameters), typeof(UIDeviceSettings),
+            new PropertyMetadata(null, OnVideoOutModeChanged));
+
+        public static readonly DependencyProperty VideoOutScalingProperty =
+            DependencyProperty.Register("VideoOutScaling", typeof(DisplayScaling), typeof(UIDeviceSettings),
+            new PropertyMetadata(DisplayScaling.Center, OnVideoOutScalingChanged));
+
+        public static readonly DependencyProperty VideoOutBrightnessProperty =
+            DependencyProperty.Register("VideoOutBrightness", typeof(int), typeof(UIDeviceSettings),
+            new PropertyMetadata(0, OnVideoOutBrightnessChanged));
+
+        public static readonly DependencyProperty VideoOutContrastProperty =
+            DependencyProperty.Register("VideoOutContrast", typeof(int), typeof(UIDeviceSettings),
+            new PropertyMetadata(0, OnVideoOutContrastChanged));
+
+        public static readonly DependencyProperty VideoOutHueProperty =
+            DependencyProperty.Register("VideoOutHue", typeof(int), typeof(UIDeviceSettings),
+            new PropertyMetadata(0, OnVideoOutHueChanged));
+
+        public static readonly DependencyProperty VideoOutSaturationProperty =
+            DependencyProperty.Register("VideoOutSaturation", typeof(int), typeof(UIDeviceSettings),
+            new PropertyMetadata(0, OnVideoOutSaturationChanged));
+
+        public static readonly DependencyProperty HdmiAudioMuteProperty =
+            DependencyProperty.Register("HdmiAudioMute", typeof(bool), typeof(UIDeviceSettings),
+            new PropertyMetadata(false, OnHdmiAudioMuteChanged));
 
         /// <summary>
         /// While true, change callbacks neither write to the core settings nor signal a change.
@@ -107,6 +139,73 @@ namespace ValtaNix.UI
         }
 
         /// <summary>
+        /// Gets or sets whether the output uses the chosen video mode instead of the attached
+        /// monitor's preferred mode.
+        /// </summary>
+        public bool VideoOutForceMode
+        {
+            get { return (bool)GetValue(VideoOutForceModeProperty); }
+            set { SetValue(VideoOutForceModeProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the output's video mode, one of IDeviceController.FixedVideoParametersCollection.
+        /// </summary>
+        public VideoParameters VideoOutMode
+        {
+            get { return (VideoParameters)GetValue(VideoOutModeProperty); }
+            set { SetValue(VideoOutModeProperty, value); }
+        }
+
+        public DisplayScaling VideoOutScaling
+        {
+            get { return (DisplayScaling)GetValue(VideoOutScalingProperty); }
+            set { SetValue(VideoOutScalingProperty, value); }
+        }
+
+        public int VideoOutBrightness
+        {
+            get { return (int)GetValue(VideoOutBrightnessProperty); }
+            set { SetValue(VideoOutBrightnessProperty, value); }
+        }
+
+        public int VideoOutContrast
+        {
+            get { return (int)GetValue(VideoOutContrastProperty); }
+            set { SetValue(VideoOutContrastProperty, value); }
+        }
+
+        public int VideoOutHue
+        {
+            get { return (int)GetValue(VideoOutHueProperty); }
+            set { SetValue(VideoOutHueProperty, value); }
+        }
+
+        public int VideoOutSaturation
+        {
+            get { return (int)GetValue(VideoOutSaturationProperty); }
+            set { SetValue(VideoOutSaturationProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the HDMI audio output is off (the inverse of HdmiAudioOut).
+        /// </summary>
+        public bool HdmiAudioMute
+        {
+            get { return (bool)GetValue(HdmiAudioMuteProperty); }
+            set { SetValue(HdmiAudioMuteProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets the video output the output editors show: the HDMI display; a decoder's own video
+        /// output for decoders.
+        /// </summary>
+        protected virtual VideoOutData VideoOut
+        {
+            get { return CoreDeviceSettings.HdmiDisplay; }
+        }
+
+        /// <summary>
         /// Gets the configuration of the first network adapter, which is the one shown.
         /// </summary>
         protected NetworkConfigData FirstNetworkData
@@ -147,6 +246,15 @@ namespace ValtaNix.UI
                 Ipv4Gateway = network.Ipv4Gateway;
                 NetworkLinkConfiguration = network.NetworkLinkConfiguration;
             }
+
+            VideoOutForceMode = VideoOut.ModeOrigin == DisplayModeOrigin.UseVideoParameters;
+            VideoOutMode = VideoOut.VideoParameters;
+            VideoOutScaling = VideoOut.Scaling;
+            VideoOutBrightness = VideoOut.Procamps.Brightness;
+            VideoOutContrast = VideoOut.Procamps.Contrast;
+            VideoOutHue = VideoOut.Procamps.Hue;
+            VideoOutSaturation = VideoOut.Procamps.Saturation;
+            HdmiAudioMute = !CoreDeviceSettings.HdmiAudioOut;
 
             internalUpdate = false;
         }
@@ -207,6 +315,86 @@ namespace ValtaNix.UI
             if (settings.internalUpdate == false && settings.FirstNetworkData != null)
             {
                 settings.FirstNetworkData.NetworkLinkConfiguration = (NetworkLinkConfiguration)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnVideoOutForceModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false)
+            {
+                settings.VideoOut.ModeOrigin = (bool)e.NewValue ? DisplayModeOrigin.UseVideoParameters : DisplayModeOrigin.UseAttachedMonitorPreferredMode;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnVideoOutModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false)
+            {
+                settings.VideoOut.VideoParameters = (VideoParameters)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnVideoOutScalingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false)
+            {
+                settings.VideoOut.Scaling = (DisplayScaling)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnVideoOutBrightnessChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false)
+            {
+                settings.VideoOut.Procamps.Brightness = (int)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnVideoOutContrastChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false)
+            {
+                settings.VideoOut.Procamps.Contrast = (int)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnVideoOutHueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false)
+            {
+                settings.VideoOut.Procamps.Hue = (int)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnVideoOutSaturationChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false)
+            {
+                settings.VideoOut.Procamps.Saturation = (int)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        private static void OnHdmiAudioMuteChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false)
+            {
+                settings.CoreDeviceSettings.HdmiAudioOut = !(bool)e.NewValue;
                 settings.SignalSettingsChangedEvent();
             }
         }
