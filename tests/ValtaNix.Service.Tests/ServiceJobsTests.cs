@@ -158,12 +158,14 @@ namespace ValtaNix.Service.Tests
             DecoderSettingsData settings = decoder.DecoderSettings;
             settings.ActionByStreamId[DecodeStreamId.Stream1] = StreamAction.Stop;
             settings.FailsafeDelay = settings.FailsafeDelay + 1;
+            settings.DecoderVideoOut.Procamps.Brightness = settings.DecoderVideoOut.Procamps.Brightness + 1;
 
             Assert.True(this.Controller.Apply(decoder, settings, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
             Assert.True(ServiceFixture.WaitFor(() =>
             {
                 DecoderSettingsData now = this.service.Find<Decoder>(ServiceFixture.DecoderSerial).DecoderSettings;
-                return now.FailsafeDelay == settings.FailsafeDelay && now.ActionByStreamId[DecodeStreamId.Stream1] == StreamAction.Stop;
+                return now.FailsafeDelay == settings.FailsafeDelay && now.ActionByStreamId[DecodeStreamId.Stream1] == StreamAction.Stop
+                    && now.DecoderVideoOut.Procamps.Brightness == settings.DecoderVideoOut.Procamps.Brightness;
             }, 20));
 
             // The firmware cannot start a decoder stream: the controller refuses it before the device is called.
