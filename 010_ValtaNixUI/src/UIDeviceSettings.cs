@@ -8,8 +8,8 @@ namespace ValtaNix.UI
 {
     /// <summary>
     /// Base of the settings view models: wraps a copy of the core settings, shows the settings all
-    /// devices share (name and network) as dependency properties, writes the user's changes into
-    /// the core settings and signals them through DeviceSettingsChanged.
+    /// devices share (name, network, video output and HDMI audio) as dependency properties, writes
+    /// the user's changes into the core settings and signals them through DeviceSettingsChanged.
     /// </summary>
     internal abstract class UIDeviceSettings : DependencyObject
     {
@@ -36,6 +36,38 @@ namespace ValtaNix.UI
         public static readonly DependencyProperty NetworkLinkConfigurationProperty =
             DependencyProperty.Register("NetworkLinkConfiguration", typeof(NetworkLinkConfiguration), typeof(UIDeviceSettings),
             new PropertyMetadata(NetworkLinkConfiguration.Automatic, OnNetworkLinkConfigurationChanged));
+
+        public static readonly DependencyProperty VideoOutForceModeProperty =
+            DependencyProperty.Register("VideoOutForceMode", typeof(bool), typeof(UIDeviceSettings),
+            new PropertyMetadata(false, OnVideoOutChanged));
+
+        public static readonly DependencyProperty VideoOutModeProperty =
+            DependencyProperty.Register("VideoOutMode", typeof(VideoParameters), typeof(UIDeviceSettings),
+            new PropertyMetadata(null, OnVideoOutChanged));
+
+        public static readonly DependencyProperty VideoOutScalingProperty =
+            DependencyProperty.Register("VideoOutScaling", typeof(DisplayScaling), typeof(UIDeviceSettings),
+            new PropertyMetadata(DisplayScaling.Center, OnVideoOutChanged));
+
+        public static readonly DependencyProperty VideoOutBrightnessProperty =
+            DependencyProperty.Register("VideoOutBrightness", typeof(int), typeof(UIDeviceSettings),
+            new PropertyMetadata(0, OnVideoOutChanged));
+
+        public static readonly DependencyProperty VideoOutContrastProperty =
+            DependencyProperty.Register("VideoOutContrast", typeof(int), typeof(UIDeviceSettings),
+            new PropertyMetadata(0, OnVideoOutChanged));
+
+        public static readonly DependencyProperty VideoOutHueProperty =
+            DependencyProperty.Register("VideoOutHue", typeof(int), typeof(UIDeviceSettings),
+            new PropertyMetadata(0, OnVideoOutChanged));
+
+        public static readonly DependencyProperty VideoOutSaturationProperty =
+            DependencyProperty.Register("VideoOutSaturation", typeof(int), typeof(UIDeviceSettings),
+            new PropertyMetadata(0, OnVideoOutChanged));
+
+        public static readonly DependencyProperty HdmiAudioMuteProperty =
+            DependencyProperty.Register("HdmiAudioMute", typeof(bool), typeof(UIDeviceSettings),
+            new PropertyMetadata(false, OnVideoOutChanged));
 
         /// <summary>
         /// While true, change callbacks neither write to the core settings nor signal a change.
@@ -107,6 +139,73 @@ namespace ValtaNix.UI
         }
 
         /// <summary>
+        /// Gets or sets whether the output uses the chosen video mode instead of the attached
+        /// monitor's preferred mode.
+        /// </summary>
+        public bool VideoOutForceMode
+        {
+            get { return (bool)GetValue(VideoOutForceModeProperty); }
+            set { SetValue(VideoOutForceModeProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the output's video mode, one of IDeviceController.FixedVideoParametersCollection.
+        /// </summary>
+        public VideoParameters VideoOutMode
+        {
+            get { return (VideoParameters)GetValue(VideoOutModeProperty); }
+            set { SetValue(VideoOutModeProperty, value); }
+        }
+
+        public DisplayScaling VideoOutScaling
+        {
+            get { return (DisplayScaling)GetValue(VideoOutScalingProperty); }
+            set { SetValue(VideoOutScalingProperty, value); }
+        }
+
+        public int VideoOutBrightness
+        {
+            get { return (int)GetValue(VideoOutBrightnessProperty); }
+            set { SetValue(VideoOutBrightnessProperty, value); }
+        }
+
+        public int VideoOutContrast
+        {
+            get { return (int)GetValue(VideoOutContrastProperty); }
+            set { SetValue(VideoOutContrastProperty, value); }
+        }
+
+        public int VideoOutHue
+        {
+            get { return (int)GetValue(VideoOutHueProperty); }
+            set { SetValue(VideoOutHueProperty, value); }
+        }
+
+        public int VideoOutSaturation
+        {
+            get { return (int)GetValue(VideoOutSaturationProperty); }
+            set { SetValue(VideoOutSaturationProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the HDMI audio output is off (the inverse of HdmiAudioOut).
+        /// </summary>
+        public bool HdmiAudioMute
+        {
+            get { return (bool)GetValue(HdmiAudioMuteProperty); }
+            set { SetValue(HdmiAudioMuteProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets the video output the output editors show: the HDMI display; a decoder's own video
+        /// output for decoders.
+        /// </summary>
+        protected virtual VideoOutData VideoOut
+        {
+            get { return CoreDeviceSettings.HdmiDisplay; }
+        }
+
+        /// <summary>
         /// Gets the configuration of the first network adapter, which is the one shown.
         /// </summary>
         protected NetworkConfigData FirstNetworkData
@@ -147,6 +246,15 @@ namespace ValtaNix.UI
                 Ipv4Gateway = network.Ipv4Gateway;
                 NetworkLinkConfiguration = network.NetworkLinkConfiguration;
             }
+
+            VideoOutForceMode = VideoOut.ModeOrigin == DisplayModeOrigin.UseVideoParameters;
+            VideoOutMode = VideoOut.VideoParameters;
+            VideoOutScaling = VideoOut.Scaling;
+            VideoOutBrightness = VideoOut.Procamps.Brightness;
+            VideoOutContrast = VideoOut.Procamps.Contrast;
+            VideoOutHue = VideoOut.Procamps.Hue;
+            VideoOutSaturation = VideoOut.Procamps.Saturation;
+            HdmiAudioMute = !CoreDeviceSettings.HdmiAudioOut;
 
             internalUpdate = false;
         }
@@ -207,6 +315,27 @@ namespace ValtaNix.UI
             if (settings.internalUpdate == false && settings.FirstNetworkData != null)
             {
                 settings.FirstNetworkData.NetworkLinkConfiguration = (NetworkLinkConfiguration)e.NewValue;
+                settings.SignalSettingsChangedEvent();
+            }
+        }
+
+        /// <summary>
+        /// Writes every output editor into the core settings when one of them changes.
+        /// </summary>
+        private static void OnVideoOutChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var settings = d as UIDeviceSettings;
+            if (settings.internalUpdate == false)
+            {
+                VideoOutData videoOut = settings.VideoOut;
+                videoOut.ModeOrigin = settings.VideoOutForceMode ? DisplayModeOrigin.UseVideoParameters : DisplayModeOrigin.UseAttachedMonitorPreferredMode;
+                videoOut.VideoParameters = settings.VideoOutMode;
+                videoOut.Scaling = settings.VideoOutScaling;
+                videoOut.Procamps.Brightness = settings.VideoOutBrightness;
+                videoOut.Procamps.Contrast = settings.VideoOutContrast;
+                videoOut.Procamps.Hue = settings.VideoOutHue;
+                videoOut.Procamps.Saturation = settings.VideoOutSaturation;
+                settings.CoreDeviceSettings.HdmiAudioOut = !settings.HdmiAudioMute;
                 settings.SignalSettingsChangedEvent();
             }
         }

@@ -205,12 +205,14 @@ namespace ValtaNix.Service.Tests
                 DecoderSettingsData settings = decoder.DecoderSettings;
                 settings.ActionByStreamId[DecodeStreamId.Stream1] = action;
                 settings.FailsafeDelay = settings.FailsafeDelay + 1;
+                settings.DecoderVideoOut.Procamps.Brightness = settings.DecoderVideoOut.Procamps.Brightness + 1;
 
                 Assert.True(this.Controller.Apply(decoder, settings, ServiceFixture.User, ServiceFixture.Pw()).IsCompleteSuccess());
                 Assert.True(ServiceFixture.WaitFor(() =>
                 {
                     Decoder now = this.service.Find<Decoder>(ServiceFixture.DecoderSerial);
                     return now.DecoderSettings.FailsafeDelay == settings.FailsafeDelay &&
+                        now.DecoderSettings.DecoderVideoOut.Procamps.Brightness == settings.DecoderVideoOut.Procamps.Brightness &&
                         (now.DecoderInfo.State == DecoderState.Decoding) == (action == StreamAction.Play);
                 }, 20));
             }
