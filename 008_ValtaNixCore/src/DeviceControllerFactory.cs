@@ -85,8 +85,10 @@ namespace ValtaNix.Core
                 }
                 catch (RemotingException)
                 {
-                    // If binding attempt fails, make a note that we were not successful
+                    // If binding attempt fails, make a note that we were not successful, and drop
+                    // the controller of an earlier initialization
                     initSucceeded = false;
+                    controllerInService = null;
                 }
 
                 // If binding attempt succeeded, bind the remote device controller to the local proxy

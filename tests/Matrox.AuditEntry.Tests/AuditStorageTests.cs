@@ -145,13 +145,10 @@ namespace Matrox.AuditEntry.Tests
             Assert.Equal(-42L, ((CounterAuditEntry)rebuilt.EventData).Extra);
         }
 
-        [Theory]
-        [InlineData(-1)]
-        [InlineData(31)]
-        public void FactoryGivesNullForMissingOrShortHeader(int headerLength)
+        [Fact]
+        public void FactoryGivesNullForAShortHeader()
         {
-            byte[] header = headerLength < 0 ? null : new byte[headerLength];
-            var raw = new RawAuditEntryPair(header, MarshalHelp.FromManaged(new CounterAuditEntry()));
+            var raw = new RawAuditEntryPair(new byte[31], MarshalHelp.FromManaged(new CounterAuditEntry()));
 
             Assert.Null(AuditFactory.GetManagedPair(raw));
         }

@@ -79,49 +79,62 @@ namespace Matrox.Utilities.Tests
 			Assert.Equal("Encoder", DeviceStaticInfoSource.DeviceType);
 		}
 
+		/// <summary>
+		/// Runs the test with the device file at path (a fixed path of the library) holding content, then leaves
+		/// the machine as it was: the file that was there, or no file and none of the folders made for it.
+		/// </summary>
+		private static void WithDeviceFile(string path, string content, Action test)
+		{
+			byte[] saved = File.Exists(path) ? File.ReadAllBytes(path) : null;
+			string madeFolder = null;
+			for (string folder = Path.GetDirectoryName(path); !Directory.Exists(folder); folder = Path.GetDirectoryName(folder))
+			{
+				madeFolder = folder;
+			}
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllText(path, content);
+			try
+			{
+				test();
+			}
+			finally
+			{
+				if (saved != null)
+				{
+					File.WriteAllBytes(path, saved);
+				}
+				else if (madeFolder != null)
+				{
+					Directory.Delete(madeFolder, true);
+				}
+				else
+				{
+					File.Delete(path);
+				}
+			}
+		}
+
 		[Fact]
 		public void ReadOnlySettingsAreKeyedByElementPathAndFallBackToDefaults()
 		{
-			const string path = "/rw/config/settings.xml";
-			if (File.Exists(path))
-			{
-				return;
-			}
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			File.WriteAllText(path, "<config><net><port>8080</port><secure>true</secure></net><name>abc</name></config>");
-			try
+			WithDeviceFile("/rw/config/settings.xml", "<config><net><port>8080</port><secure>true</secure></net><name>abc</name></config>", () =>
 			{
 				Assert.Equal(8080, ReadOnlySettings.Get("config/net/port", 80));
 				Assert.True(ReadOnlySettings.Get("config/net/secure", false));
 				Assert.Equal(7, ReadOnlySettings.Get("config/name", 7));
 				Assert.Equal("none", ReadOnlySettings.Get("config/port", "none"));
-			}
-			finally
-			{
-				File.Delete(path);
-			}
+			});
 		}
 
 		[Fact]
 		public void WebUserIsTheNameOnTheFirstLineOfTheCredentialsFile()
 		{
-			string path = DeviceHelper.ApacheCredentialsFilePath;
-			if (File.Exists(path))
+			WithDeviceFile(DeviceHelper.ApacheCredentialsFilePath, "operator:$apr1$hash\nsecond:$apr1$other\n", () =>
 			{
-				return;
-			}
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			try
-			{
-				File.WriteAllText(path, "operator:$apr1$hash\nsecond:$apr1$other\n");
 				Assert.Equal("operator", DeviceHelper.GetExistingWebUsername());
-				File.WriteAllText(path, ":nouser\n");
+				File.WriteAllText(DeviceHelper.ApacheCredentialsFilePath, ":nouser\n");
 				Assert.Null(DeviceHelper.GetExistingWebUsername());
-			}
-			finally
-			{
-				File.Delete(path);
-			}
+			});
 		}
 
 		[Fact]
@@ -160,8 +173,12 @@ namespace Matrox.Utilities.Tests
 		[Fact]
 		public void ProcessExitCodeIsReturnedWhenWaitingAndOneWhenItCannotStart()
 		{
+			// A program that cannot start is logged: here, not under /rw/log.
+			string log = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "test.log");
+			SolvitraLog.LogConfig = new SolvitraLogConfig(log, "Tester");
 			Assert.Equal(3, DeviceHelper.ExecuteProcess("/bin/sh", "-c \"exit 3\"", ProcessStartType.Wait));
 			Assert.Equal(1, DeviceHelper.ExecuteProcess("/nonexistent/program", string.Empty, ProcessStartType.Wait));
+			Directory.Delete(Path.GetDirectoryName(log), true);
 		}
 	}
 }

@@ -105,7 +105,7 @@ namespace ValtaNix.Service.Tests
             this.Stop();
         }
 
-        private void Start()
+        public void Start()
         {
             string socket = Path.Combine(Path.GetTempPath(), "DeviceControllerChannel");
             File.Delete(socket);
@@ -115,14 +115,14 @@ namespace ValtaNix.Service.Tests
             Assert.True(DeviceControllerFactory.Initialize() && DeviceControllerFactory.Instance != null, "no controller");
         }
 
-        private void Stop()
+        public void Stop()
         {
             DeviceControllerFactory.Terminate();
             if (File.Exists(this.lockFile))
             {
                 int pid = int.Parse(File.ReadAllText(this.lockFile).Trim());
                 Run("kill", "-TERM " + pid);
-                if (!WaitFor(() => !File.Exists(this.lockFile), 30))
+                if (!WaitFor(() => !File.Exists(this.lockFile) && !Directory.Exists("/proc/" + pid), 30))
                 {
                     Run("kill", "-KILL " + pid);
                     File.Delete(this.lockFile);

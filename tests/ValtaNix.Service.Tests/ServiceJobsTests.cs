@@ -32,9 +32,25 @@ namespace ValtaNix.Service.Tests
             get { return this.service.Controller; }
         }
 
-        private static string FtpRoot
+        private static string StandInDir
         {
             get { return Environment.GetEnvironmentVariable("DEVICE_STANDIN_DIR") ?? Path.Combine(Path.GetTempPath(), "valtanix-devices"); }
+        }
+
+        [Fact]
+        public void WithoutServiceInitializeFailsAndGivesNoInstance()
+        {
+            this.service.Stop();
+            try
+            {
+                Assert.False(DeviceControllerFactory.Initialize());
+                Assert.Throws<InvalidOperationException>(() => DeviceControllerFactory.Instance);
+                Assert.True(DeviceControllerFactory.Terminate());
+            }
+            finally
+            {
+                this.service.Start();
+            }
         }
 
         [Fact]
@@ -116,7 +132,7 @@ namespace ValtaNix.Service.Tests
             string dir = Path.Combine(Path.GetTempPath(), "valtanix-lost-device");
             Directory.CreateDirectory(Path.Combine(dir, "failsafe"));
             var standIn = Process.Start(new ProcessStartInfo("dotnet",
-                "\"" + Path.Combine(FtpRoot, "app", "DeviceStandIn.dll") + "\" encoder=127.0.0.4 decoder=127.0.0.5 " +
+                "\"" + Path.Combine(StandInDir, "app", "DeviceStandIn.dll") + "\" encoder=127.0.0.4 decoder=127.0.0.5 " +
                 "encoderSerial=E0000004 decoderSerial=D0000005 encoderFtpRoot=" + dir + " decoderFtpRoot=" + dir) { UseShellExecute = false });
             try
             {
@@ -152,7 +168,7 @@ namespace ValtaNix.Service.Tests
             Directory.CreateDirectory(Path.Combine(dir, "failsafe"));
             ServiceFixture.Run("ip", "addr add " + spare + "/32 dev lo");
             var standIn = Process.Start(new ProcessStartInfo("dotnet",
-                "\"" + Path.Combine(FtpRoot, "app", "DeviceStandIn.dll") + "\" encoder=" + spare + " decoder=127.0.0.6 " +
+                "\"" + Path.Combine(StandInDir, "app", "DeviceStandIn.dll") + "\" encoder=" + spare + " decoder=127.0.0.6 " +
                 "encoderSerial=E0000006 decoderSerial=D0000006 encoderFtpRoot=" + dir + " decoderFtpRoot=" + dir) { UseShellExecute = false });
             try
             {
@@ -233,11 +249,14 @@ namespace ValtaNix.Service.Tests
         }
 
         [Fact]
-        public void Reboot_IsAcceptedAndTheDeviceComesBack()
+        public void Reboot_RebootsTheDeviceAndItComesBack()
         {
             Decoder decoder = this.service.Decoder();
+            Func<int> reboots = () => File.ReadAllLines(Path.Combine(StandInDir, "devices.log")).Count(line => line.Contains(ServiceFixture.DecoderSerial + ": rebooted"));
+            int before = reboots();
 
             Assert.True(this.Controller.Reboot(decoder, ServiceFixture.User, ServiceFixture.Pw()).IsSuccess);
+            Assert.Equal(before + 1, reboots());
             this.service.Decoder();
         }
 
@@ -271,7 +290,7 @@ namespace ValtaNix.Service.Tests
         public void FailsafeFiles_AreUploadedDeletedAndAllDeleted()
         {
             Decoder decoder = this.service.Decoder();
-            string failsafe = Path.Combine(FtpRoot, "decoder", "failsafe");
+            string failsafe = Path.Combine(StandInDir, "decoder", "failsafe");
             string[] names = { "one.mp4", "two.mp4" };
             foreach (string name in names)
             {
