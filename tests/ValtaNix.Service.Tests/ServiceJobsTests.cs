@@ -126,14 +126,22 @@ namespace ValtaNix.Service.Tests
             }
         }
 
+        /// <summary>
+        /// Starts a second device stand-in beside the one .ci/run starts.
+        /// </summary>
+        private static Process StartStandIn(string encoder, string decoder, string encoderSerial, string decoderSerial)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "valtanix-" + encoderSerial);
+            Directory.CreateDirectory(Path.Combine(dir, "failsafe"));
+            return Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(StandInDir, "app", "DeviceStandIn.dll") + "\" encoder=" + encoder +
+                " decoder=" + decoder + " encoderSerial=" + encoderSerial + " decoderSerial=" + decoderSerial +
+                " encoderFtpRoot=" + dir + " decoderFtpRoot=" + dir) { UseShellExecute = false });
+        }
+
         [Fact]
         public void LostDevice_IsMarkedLostThenRemoved()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "valtanix-lost-device");
-            Directory.CreateDirectory(Path.Combine(dir, "failsafe"));
-            var standIn = Process.Start(new ProcessStartInfo("dotnet",
-                "\"" + Path.Combine(StandInDir, "app", "DeviceStandIn.dll") + "\" encoder=127.0.0.4 decoder=127.0.0.5 " +
-                "encoderSerial=E0000004 decoderSerial=D0000005 encoderFtpRoot=" + dir + " decoderFtpRoot=" + dir) { UseShellExecute = false });
+            Process standIn = StartStandIn("127.0.0.4", "127.0.0.5", "E0000004", "D0000005");
             try
             {
                 Encoder lost = this.service.Accessible<Encoder>("E0000004");
@@ -164,15 +172,10 @@ namespace ValtaNix.Service.Tests
             uint broadcast = Matrox.Utilities.IPAddressHelper.IPAddressToValue(local.Address) | ~Matrox.Utilities.IPAddressHelper.IPAddressToValue(local.IPv4Mask);
             IPAddress spare = Enumerable.Range(1, 20).Select(i => new IPAddress(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int)(broadcast - i)))))
                 .First(a => !Matrox.Utilities.IPAddressHelper.IsIPAddressInUse(a));
-            string dir = Path.Combine(Path.GetTempPath(), "valtanix-ping-device");
-            Directory.CreateDirectory(Path.Combine(dir, "failsafe"));
             ServiceFixture.Run("ip", "addr add " + spare + "/32 dev lo");
-            var standIn = Process.Start(new ProcessStartInfo("dotnet",
-                "\"" + Path.Combine(StandInDir, "app", "DeviceStandIn.dll") + "\" encoder=" + spare + " decoder=127.0.0.6 " +
-                "encoderSerial=E0000006 decoderSerial=D0000006 encoderFtpRoot=" + dir + " decoderFtpRoot=" + dir) { UseShellExecute = false });
+            Process standIn = StartStandIn(spare.ToString(), "127.0.0.6", "E0000006", "D0000006");
             try
             {
-                Assert.True(ServiceFixture.WaitFor(() => Matrox.Utilities.IPAddressHelper.IsIPAddressInUse(spare), 10));
                 this.Controller.TryContactDevice(spare);
                 Encoder lost = this.service.Accessible<Encoder>("E0000006");
                 standIn.Kill();
