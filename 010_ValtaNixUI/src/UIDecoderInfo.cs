@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Windows;
 using ValtaNix.Core;
 
@@ -25,14 +24,6 @@ namespace ValtaNix.UI
             DecoderInfoData info = coreDecoder.DecoderInfo;
             State = info.State;
             FailsafeFileName = info.FailsafeInfo.FileName;
-            FailsafeFileSize = info.FailsafeInfo.FileSize;
-            FailsafeFreeSpaceSize = info.FailsafeInfo.FreeSpaceSize;
-            FailsafeTotalSize = info.FailsafeInfo.TotalSize;
-            if (info.NetworkStatusByPort.Count == 2)
-            {
-                NetworkPort1Status = info.NetworkStatusByPort.ElementAt(0).Value;
-                NetworkPort2Status = info.NetworkStatusByPort.ElementAt(1).Value;
-            }
 
             DecodingStreamVideoMode = new VideoMode();
         }

@@ -571,14 +571,16 @@ namespace DevExpress.Xpf.Editors
 
     /// <summary>
     /// A slider (Value, Minimum, Maximum). With StyleSettings a TrackBarRangeStyleSettings its value
-    /// is the range SelectionStart-SelectionEnd, shown as the slider's selection; the thumb moves the
-    /// nearer end of the range.
+    /// is the range SelectionStart-SelectionEnd, shown as the slider's selection; a press picks the end
+    /// nearer the pointer and puts the thumb on it, and the thumb then moves only that end.
     /// </summary>
     public class TrackBarEdit : Slider
     {
         public static readonly DependencyProperty StyleSettingsProperty =
             DependencyProperty.Register("StyleSettings", typeof(TrackBarStyleSettings), typeof(TrackBarEdit),
-                new PropertyMetadata(null, (d, e) => ((Slider)d).IsSelectionRangeEnabled = e.NewValue is TrackBarRangeStyleSettings));
+                new PropertyMetadata(null, (d, e) => ((Slider)d).IsSelectionRangeEnabled = ((Slider)d).IsMoveToPointEnabled = e.NewValue is TrackBarRangeStyleSettings));
+
+        private DependencyProperty pointedEnd = SelectionStartProperty;
 
         public TrackBarStyleSettings StyleSettings
         {
@@ -586,13 +588,26 @@ namespace DevExpress.Xpf.Editors
             set { this.SetValue(StyleSettingsProperty, value); }
         }
 
+        protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            Track track = this.GetTemplateChild("PART_Track") as Track;
+            if (this.IsSelectionRangeEnabled && track != null)
+            {
+                double pointed = track.ValueFromPoint(e.GetPosition(track));
+                this.pointedEnd = pointed * 2 < this.SelectionStart + this.SelectionEnd ? SelectionStartProperty : SelectionEndProperty;
+                this.SetCurrentValue(ValueProperty, this.GetValue(this.pointedEnd));
+            }
+
+            base.OnPreviewMouseLeftButtonDown(e);
+        }
+
         protected override void OnValueChanged(double oldValue, double newValue)
         {
             base.OnValueChanged(oldValue, newValue);
             if (this.IsSelectionRangeEnabled)
             {
-                bool nearerStart = Math.Abs(newValue - this.SelectionStart) <= Math.Abs(newValue - this.SelectionEnd);
-                this.SetCurrentValue(nearerStart ? SelectionStartProperty : SelectionEndProperty, newValue);
+                bool start = this.pointedEnd == SelectionStartProperty;
+                this.SetCurrentValue(this.pointedEnd, start ? Math.Min(newValue, this.SelectionEnd) : Math.Max(newValue, this.SelectionStart));
             }
         }
     }

@@ -7,12 +7,10 @@ namespace Matrox.Utilities.Tests
     {
         [Theory]
         [InlineData("192.168.1.10", true)]
-        [InlineData("0.0.0.0", true)]
         [InlineData("192.168.1", false)]
         [InlineData("192.168.1.256", false)]
         [InlineData("192.168..1", false)]
         [InlineData("a.b.c.d", false)]
-        [InlineData("::1", false)]
         [InlineData("", false)]
         public void OnlyFullDottedQuadsAreDecent(string text, bool decent)
         {

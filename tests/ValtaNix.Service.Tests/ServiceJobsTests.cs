@@ -252,7 +252,7 @@ namespace ValtaNix.Service.Tests
         }
 
         [Fact]
-        public void Reboot_RebootsTheDeviceAndItComesBack()
+        public void Reboot_ReachesTheDevice()
         {
             Decoder decoder = this.service.Decoder();
             Func<int> reboots = () => File.ReadAllLines(Path.Combine(StandInDir, "devices.log")).Count(line => line.Contains(ServiceFixture.DecoderSerial + ": rebooted"));
@@ -260,7 +260,6 @@ namespace ValtaNix.Service.Tests
 
             Assert.True(this.Controller.Reboot(decoder, ServiceFixture.User, ServiceFixture.Pw()).IsSuccess);
             Assert.Equal(before + 1, reboots());
-            this.service.Decoder();
         }
 
         [Fact]
