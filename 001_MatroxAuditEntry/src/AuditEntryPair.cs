@@ -178,15 +178,14 @@ namespace Matrox.AuditEntry
 
       AuditEntryPair compare = (AuditEntryPair)obj;
 
-      // Null members only compare equal when all four are null, so a pair with a header but no
-      // data never equals another.
+      // Members are compared pairwise; a null member only equals a null member.
       if ((compare.Header != null) && (compare.EventData != null) && (this.Header != null) && (this.EventData != null))
       {
         return compare.Header.Equals(this.Header) && compare.EventData.Equals(this.EventData);
       }
       else
       {
-        return (compare.Header == null) && (compare.EventData == null) && (this.Header == null) && (this.EventData == null);
+        return object.Equals(compare.Header, this.Header) && object.Equals(compare.EventData, this.EventData);
       }
     }
 
