@@ -442,6 +442,7 @@ namespace ValtaNix.Service
                 {
                     contactInfo = nextContactInfo;
                     nextContactInfo = null;
+                    resetAllMarks = true;
                 }
 
                 var deviceDescriptor = GetDeviceDescriptor();
