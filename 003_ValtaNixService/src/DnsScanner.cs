@@ -458,6 +458,7 @@ namespace ValtaNix.Service
             AsyncResult result = (AsyncResult)iar;
             OnDeviceEnumeration deviceScanner = (OnDeviceEnumeration)result.AsyncDelegate;
             MachineNameList = deviceScanner.EndInvoke(iar);
+            isFiltertingRequired = true;
             // Set only after the list has been stored, so the timer never filters a stale or
             // partial list.
             IsEnumerationComplete = true;
