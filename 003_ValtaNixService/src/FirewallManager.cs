@@ -139,8 +139,9 @@ namespace ValtaNix.Service {
 						firewallRule.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
 						firewallRule.Name = title;
 						firewallRule.Description = description;
-						// No protocol is set, so the rule covers every protocol on this local
+						// The protocol is set to UDP, so the rule covers UDP datagrams on this local
 						// port.
+						firewallRule.Protocol = UdpProtocol;
 						firewallRule.LocalPorts = portNumber.ToString(CultureInfo.InvariantCulture); // portNumber
 						firewallRule.Enabled = true;
 						firewallRule.InterfaceTypes = "All";
