@@ -128,11 +128,9 @@ namespace ValtaNix.Service
             byte[] addressValue = address.GetAddressBytes();
             for (int x = 3; x >= 0; x--)
             {
-                if (addressValue[x] != 0)
-                {
-                    addressValue[x]--;
+                addressValue[x]--;
+                if (addressValue[x] != 255)
                     break;
-                }
             }
 
             return new IPAddress(addressValue);
