@@ -72,6 +72,7 @@ namespace ValtaNix.Service
         public void AddRange(IPAddressRange range)
         {
             bool addRange = true;
+            Collection<IPAddressRange> containedRanges = new Collection<IPAddressRange>();
             foreach (IPAddressRange ipRange in organizedRanges)
             {
                 // Reference comparison; equal but distinct range objects are still checked for
@@ -106,10 +107,18 @@ namespace ValtaNix.Service
                             addRange = false;
                         }
                     }
+                    else if (range.IsInRange(ipRange.FirstAddress) && range.IsInRange(ipRange.LastAddress))
+                    {
+                        containedRanges.Add(ipRange);
+                    }
                 }
             }
             if (addRange)
             {
+                foreach (IPAddressRange containedRange in containedRanges)
+                {
+                    organizedRanges.Remove(containedRange);
+                }
                 // Kept only when some part survived trimming against every existing range.
                 organizedRanges.Add(range);
             }
@@ -184,6 +193,12 @@ namespace ValtaNix.Service
                         // The removal's start has been handled, so later ranges are only checked
                         // for containing its end.
                         bFirstAddress = true;
+                    }
+                    else if (!bLastAddress && range.IsInRange(rangeToRemove.LastAddress))
+                    {
+                        range.ModifyRange(IPAddressRange.GetNextAddress(rangeToRemove.LastAddress),
+                                          range.LastAddress);
+                        bLastAddress = true;
                     }
                 }
                 else if (!bLastAddress)
