@@ -30,6 +30,8 @@ namespace ValtaNix.Service
 
         private EventWaitHandle[] eventHandles;
 
+        private readonly object scanLock = new object();
+
         protected Scanner(TimeSpan interval)
         {
             if (!IsIntervalValid(interval))
@@ -74,12 +76,13 @@ namespace ValtaNix.Service
                 if (IsIntervalValid(value))
                 {
                     this.interval = value;
+                    this.scanTimer.Interval = value.TotalMilliseconds;
 
                     // If the stopwatch already shows 30 s and the interval becomes 20 s, the
                     // callback runs at once on the caller's thread.
                     if (this.previousScanTimer.ElapsedMilliseconds >= value.TotalMilliseconds)
                     {
-                        this.TimerElapsedCallback();
+                        this.TimerElapsed(this, null);
                     }
                 }
             }
@@ -92,6 +95,7 @@ namespace ValtaNix.Service
             this.Stopped = false;
             if (!this.previousScanTimer.IsRunning)
             {
+                this.cancelRequestEvent.Reset();
                 this.previousScanTimer.Start();
                 this.scanTimer.Start();
                 return true;
@@ -102,9 +106,10 @@ namespace ValtaNix.Service
 
         public void Stop()
         {
-            if (!this.previousScanTimer.IsRunning)
+            if (this.previousScanTimer.IsRunning)
             {
                 this.scanTimer.Stop();
+                this.previousScanTimer.Reset();
 
                 Stopwatch stopTimeoutStopWatch = new Stopwatch();
                 this.cancelRequestEvent.Set();
@@ -157,7 +162,7 @@ namespace ValtaNix.Service
         {
             do
             {
-                lock (new object())
+                lock (this.scanLock)
                 {
                     if (this.Scanning)
                     {
@@ -169,30 +174,35 @@ namespace ValtaNix.Service
                     // more pass.
                     this.RescanQueued = false;
                     this.Scanning = true;
+                }
 
-                    this.TimerElapsedCallback();
+                if (this.previousScanTimer.IsRunning)
+                {
+                    this.previousScanTimer.Restart();
+                }
 
-                    // The derived class must set ScanningDoneEvent when its scan finishes, or this
-                    // pool thread blocks here.
-                    this.ScanningDoneEvent.WaitOne();
-                    switch (WaitHandle.WaitAny(this.eventHandles))
-                    {
-                        // The manual-reset event stays signalled until reset, so the next scan
-                        // could not wait on it.
-                        case ScanningDoneEventIndex:
+                this.TimerElapsedCallback();
 
-                            // Scanning is done
-                            this.ScanningDoneEvent.Reset();
+                // The derived class must set ScanningDoneEvent when its scan finishes, or this
+                // pool thread blocks here.
+                switch (WaitHandle.WaitAny(this.eventHandles))
+                {
+                    // The manual-reset event stays signalled until reset, so the next scan
+                    // could not wait on it.
+                    case ScanningDoneEventIndex:
 
-                            break;
+                        // Scanning is done
+                        this.ScanningDoneEvent.Reset();
+                        this.Scanning = false;
 
-                        // Clearing Scanning lets Stop's polling loop end early.
-                        case CancelRequestEventIndex:
-                            // Cancel Request
-                            this.Scanning = false;
+                        break;
 
-                            break;
-                    }
+                    // Clearing Scanning lets Stop's polling loop end early.
+                    case CancelRequestEventIndex:
+                        // Cancel Request
+                        this.Scanning = false;
+
+                        break;
                 }
             }
             while (this.RescanQueued);
