@@ -1629,11 +1629,11 @@ namespace Garvevik.Common
 
 				EncodingParam encParam = (EncodingParam)obj;
 
-				// MulticastAddress must be non-null with at least four bytes on both sides, or
-				// BitConverter throws. A default-constructed EncodingParam has a null array and
-				// cannot be compared. Bytes after the fourth are never read.
-				int intAddr = BitConverter.ToInt32(this.MulticastAddress, 0);
-				int intAddr1 = BitConverter.ToInt32(encParam.MulticastAddress, 0);
+				// A non-null MulticastAddress must hold at least four bytes on both sides, or
+				// BitConverter throws. A null array, as in a default-constructed EncodingParam,
+				// is read as zero. Bytes after the fourth are never read.
+				int intAddr = AddressToInt32(this.MulticastAddress);
+				int intAddr1 = AddressToInt32(encParam.MulticastAddress);
 
 				// Comparing the two ints is the same as comparing the four address bytes one by
 				// one, whatever the host byte order.
@@ -1655,7 +1655,7 @@ namespace Garvevik.Common
 			{
 				// Equal arrays give equal ints and so equal IPAddress hashes, which keeps this
 				// hash in line with Equals.
-				int hostAddr = BitConverter.ToInt32(this.MulticastAddress, 0);
+				int hostAddr = AddressToInt32(this.MulticastAddress);
 				// The uint cast matters whenever the first array byte is 128 or more, because the
 				// swapped int is then negative. For example, {200, 1, 1, 239} swaps to 0xC80101EF.
 				// Widening the uint gives a positive long, which the IPAddress constructor
@@ -1680,15 +1680,21 @@ namespace Garvevik.Common
 			public override string ToString()
 			{
 				// BitConverter reads the first four bytes in host byte order, so the printed
-				// octets depend on the byte order of the host. MulticastAddress must be non-null
-				// and hold at least four bytes, or ToString throws.
-				int multicastAddr = BitConverter.ToInt32(this.MulticastAddress, 0);
+				// octets depend on the byte order of the host. A null MulticastAddress prints as
+				// 0.0.0.0; otherwise it must hold at least four bytes, or ToString throws.
+				int multicastAddr = AddressToInt32(this.MulticastAddress);
 				// IPAddress reads the int's bytes in memory order, so the first array byte is the
 				// first octet. For example, bytes {239, 1, 1, 200} print as 239.1.1.200.
 				IPAddress ipStr = new IPAddress((uint)multicastAddr);
 
 				return string.Format(System.Globalization.CultureInfo.InvariantCulture, @"EncodingParam use capture size = {0}, frame size = {1}, target bitrate = {2}, encoding preset = {3}, Gop = {4}, multicast address = {5} and time to live = {6}",
 									 UseCaptureSize, FrameSize, TargetBitrate, EncodingPreset, Gop, ipStr.ToString(), MulticastTtl);
+			}
+
+			/// <summary>Reads the first four address bytes as an int, or zero when the array is null.</summary>
+			private static int AddressToInt32(byte[] address)
+			{
+				return (address == null) ? 0 : BitConverter.ToInt32(address, 0);
 			}
 		}
 		#endregion
