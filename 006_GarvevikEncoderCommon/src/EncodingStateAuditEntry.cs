@@ -195,7 +195,7 @@ namespace Garvevik.Encoder.Common
         {
             // Id 2001 is the same for every instance, so it only shifts the combined hash of State
             // and Address.
-            return Id.GetHashCode() ^ this.State.GetHashCode() ^ this.Address.GetHashCode();
+            return Id.GetHashCode() ^ this.State.GetHashCode() ^ StringComparer.OrdinalIgnoreCase.GetHashCode(this.Address);
         }
 
         #endregion
