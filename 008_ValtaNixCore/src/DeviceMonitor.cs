@@ -888,6 +888,10 @@ namespace ValtaNix.Core
 
                                 restartStreaming = true;
                             }
+                            else
+                            {
+                                remoteCallResult = result;
+                            }
                             break;
                         }
                         catch (System.Web.Services.Protocols.SoapException ex)
@@ -928,7 +932,7 @@ namespace ValtaNix.Core
                 }
             }
 
-            return remoteCallResult;
+            return stopActionResult.IsSuccess ? remoteCallResult : stopActionResult;
         }
 
         internal Result Reboot(GarvevikDevice device)
