@@ -63,13 +63,7 @@ namespace ValtaNix.Core
 
             lock (syncLock)
             {
-                // The existing file is deleted first so the new document fully replaces it.
-                var fInfo = new FileInfo(file);
-                if (fInfo.Exists)
-                {
-                    fInfo.Delete();
-                }
-
+                var tempFile = file + ".tmp";
                 var xs = new XmlWriterSettings();
                 xs.Encoding = System.Text.UTF8Encoding.UTF8;
                 xs.Indent = true;
@@ -77,19 +71,22 @@ namespace ValtaNix.Core
                 // Line breaks in text are written as the platform newline.
                 xs.NewLineHandling = NewLineHandling.Replace;
                 xs.NewLineChars = Environment.NewLine;
-                using (var writer = XmlWriter.Create(file, xs))
+                using (var writer = XmlWriter.Create(tempFile, xs))
                 {
-                    try
-                    {
-                        var x = new XmlSerializer(valueToSave.GetType());
-                        // A serialization error is swallowed, which can leave a partial or empty
-                        // file after the old one was deleted.
-                        x.Serialize(writer, valueToSave);
-                    }
-                    catch (System.InvalidOperationException)
-                    {
-                    }
+                    var x = new XmlSerializer(valueToSave.GetType());
+                    // A serialization error is passed to the caller and the old file is left in
+                    // place.
+                    x.Serialize(writer, valueToSave);
                 }
+
+                // The existing file is deleted first so the new document fully replaces it.
+                var fInfo = new FileInfo(file);
+                if (fInfo.Exists)
+                {
+                    fInfo.Delete();
+                }
+
+                File.Move(tempFile, file);
             }
         }
     }
