@@ -84,6 +84,14 @@ namespace ValtaNix.Service.Restart {
 				}
 
 			} catch (Exception) {
+				if (silent == false) {
+					MessageBox.Show(
+						App.LoadString("Result.WindowsService.StartFailed"),
+						App.LoadString("DialogTitle"),
+						MessageBoxButton.OK,
+						MessageBoxImage.Hand
+					);
+				}
 
 			}
 		}
