@@ -82,8 +82,8 @@ namespace ValtaNix.UI
         /// <param name="e">The validation arguments.</param>
         private void ValidateNTPServerName(object sender, DevExpress.Xpf.Editors.ValidationEventArgs e)
         {
-            // A null value skips validation, so IsValid keeps whatever the event arrived with.
-            if (e.Value != null)
+            // A null value is validated too and counts as an empty server name.
+            if (sender is DevExpress.Xpf.Editors.ComboBoxEdit)
             {
                 var control = sender as DevExpress.Xpf.Editors.ComboBoxEdit;
                 var verifiedValue = e.Value as string;
