@@ -133,7 +133,10 @@ namespace ValtaNix.UI {
             foreach (NetworkInfoData nid in this.coreDeviceParams.NetworkInterfacesParameters.Values) {
                 // Must pick the same first interface as the constructor, or the network UI would
                 // show another interface after a sync.
-                uiNetworkParams.SyncParameters(nid);
+                if (uiNetworkParams == null)
+                    uiNetworkParams = new UINetworkParameters(nid);
+                else
+                    uiNetworkParams.SyncParameters(nid);
                 break;      // only the first network interface is used
             }
 
