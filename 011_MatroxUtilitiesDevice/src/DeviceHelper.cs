@@ -81,6 +81,7 @@ namespace Matrox.Utilities.Device
 					
 					if (startType == ProcessStartType.Wait)
 					{
+						process.StandardOutput.ReadToEnd();
 						process.WaitForExit();
 						result = process.ExitCode;
 						process.Close();
