@@ -182,7 +182,7 @@ namespace Matrox.Utilities.Device
 			
 			if (File.Exists(path))	
 			{
-				using (FileStream stream = new FileStream(path, FileMode.Open))
+				using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read))
 				{
 					byte[] bytes = new byte[2];
 
