@@ -87,7 +87,7 @@ namespace Matrox.Utilities.Device
 		{
 			String value = Get(name, defaultValue.ToString(CultureInfo.InvariantCulture));
 			double result;
-			if (!double.TryParse(value, out result))
+			if (!double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
 			{
 				result = defaultValue;
 			}
@@ -119,7 +119,10 @@ namespace Matrox.Utilities.Device
 					switch (reader.NodeType)
 					{
 					case XmlNodeType.Element: // start tag
-						elements.Add(reader.Name);
+						if (!reader.IsEmptyElement)
+						{
+							elements.Add(reader.Name);
+						}
 						break;
 					case XmlNodeType.Text: // element value
 						// Only Text nodes become settings. Attributes, CDATA and empty elements
