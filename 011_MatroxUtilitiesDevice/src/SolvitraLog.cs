@@ -44,7 +44,7 @@ namespace Matrox.Utilities.Device
 			}
 			
 			// Only the WriteLine below is retried. Opening the file here can throw to the caller.
-			StreamWriter sw = new StreamWriter(LogConfig.LogPath, true, Encoding.UTF8);
+			StreamWriter sw = new StreamWriter(new FileStream(LogConfig.LogPath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite), Encoding.UTF8);
 			
 			// The timestamp uses the current culture's date format, so its layout depends on the
 			// locale.
