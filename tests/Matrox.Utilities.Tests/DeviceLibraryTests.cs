@@ -117,8 +117,13 @@ namespace Matrox.Utilities.Tests
 		[Fact]
 		public void ReadOnlySettingsAreKeyedByElementPathAndFallBackToDefaults()
 		{
-			WithDeviceFile("/rw/config/settings.xml", "<config><net><port>8080</port><secure>true</secure></net><name>abc</name></config>", () =>
+			WithDeviceFile("/rw/config/settings.xml", "<config><none/><net><port>8080</port><secure>true</secure></net><name>abc</name><ratio>0.5</ratio></config>", () =>
 			{
+				// A decimal comma culture still reads the file's dots.
+				var culture = Thread.CurrentThread.CurrentCulture;
+				Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+				Assert.Equal(0.5, ReadOnlySettings.Get("config/ratio", 1.0));
+				Thread.CurrentThread.CurrentCulture = culture;
 				Assert.Equal(8080, ReadOnlySettings.Get("config/net/port", 80));
 				Assert.True(ReadOnlySettings.Get("config/net/secure", false));
 				Assert.Equal(7, ReadOnlySettings.Get("config/name", 7));
@@ -178,6 +183,10 @@ namespace Matrox.Utilities.Tests
 			SolvitraLog.LogConfig = new SolvitraLogConfig(log, "Tester");
 			Assert.Equal(3, DeviceHelper.ExecuteProcess("/bin/sh", "-c \"exit 3\"", ProcessStartType.Wait));
 			Assert.Equal(1, DeviceHelper.ExecuteProcess("/nonexistent/program", string.Empty, ProcessStartType.Wait));
+			// More output than the pipe holds: the wait ends all the same.
+			var flood = System.Threading.Tasks.Task.Run(() => DeviceHelper.ExecuteProcess("/usr/bin/seq", "200000", ProcessStartType.Wait));
+			Assert.True(flood.Wait(10000));
+			Assert.Equal(0, flood.Result);
 			Directory.Delete(Path.GetDirectoryName(log), true);
 		}
 	}
