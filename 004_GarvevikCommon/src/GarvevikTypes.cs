@@ -1660,7 +1660,7 @@ namespace Garvevik.Common
 				// swapped int is then negative. For example, {200, 1, 1, 239} swaps to 0xC80101EF.
 				// Widening the uint gives a positive long, which the IPAddress constructor
 				// requires; it rejects negative values.
-				IPAddress aa = new IPAddress((uint)IPAddress.HostToNetworkOrder(hostAddr));
+				IPAddress multicastAddress = new IPAddress((uint)IPAddress.HostToNetworkOrder(hostAddr));
 
 				return (UseCaptureSize.GetHashCode()
 					^ FrameSize.GetHashCode()
@@ -1668,7 +1668,7 @@ namespace Garvevik.Common
 					^ EncodingPreset.GetHashCode()
 					^ Gop.GetHashCode()
 					^ RateControl.GetHashCode()
-					^ aa.GetHashCode()
+					^ multicastAddress.GetHashCode()
 					^ MulticastTtl.GetHashCode());
 			}
 
