@@ -133,10 +133,11 @@ namespace ValtaNix.UI {
             foreach (NetworkInfoData nid in this.coreDeviceParams.NetworkInterfacesParameters.Values) {
                 // Must pick the same first interface as the constructor, or the network UI would
                 // show another interface after a sync.
-                if (uiNetworkParams == null)
+                if (uiNetworkParams == null) {
                     uiNetworkParams = new UINetworkParameters(nid);
-                else
+                } else {
                     uiNetworkParams.SyncParameters(nid);
+                }
                 break;      // only the first network interface is used
             }
 
