@@ -693,6 +693,9 @@ namespace ValtaNix.Service
                     this.devicePinger.Dispose();
                     this.devicePinger = null;
                 }
+                // The static events of the context monitors would keep calling this supervisor.
+                DeviceContextMonitor.ContextRetrieved -= this.DeviceContextMonitor_ContextRetrieved;
+                DeviceContextMonitor.ContactFailed -= this.DeviceContextMonitor_ContactFailed;
                 if( this.deviceStore != null )
                 {
                     this.deviceStore.Dispose();
@@ -702,6 +705,23 @@ namespace ValtaNix.Service
                 // null reference.
                 if (this.devContextMonitorsLockSlim != null)
                 {
+                    // The context monitors are disposed first, so that none keeps polling its device.
+                    this.devContextMonitorsLockSlim.EnterWriteLock();
+                    try
+                    {
+                        foreach (var deviceCtxMonitor in this.devContextMonitorBySerial.Values)
+                        {
+                            deviceCtxMonitor.Dispose();
+                        }
+                        foreach (var unknownDevCtxMon in this.unknownDevContextMonitors)
+                        {
+                            unknownDevCtxMon.Dispose();
+                        }
+                    }
+                    finally
+                    {
+                        this.devContextMonitorsLockSlim.ExitWriteLock();
+                    }
                     this.devContextMonitorsLockSlim.Dispose();
                     this.devContextMonitorsLockSlim= null;
                 }

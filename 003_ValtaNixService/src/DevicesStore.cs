@@ -314,18 +314,14 @@ namespace ValtaNix.Service {
 			// only remove device if its discovery state is 'Lost' or it is in a different subnet
 			CompleteDeviceInfo deviceInStore = null;
 			var removed = false;
-			this.devicesLockSlim.EnterUpgradeableReadLock();
+			// The write lock is taken before the device lock, in the order DeviceList takes them.
+			this.devicesLockSlim.EnterWriteLock();
 			try {
 				this.devices.TryGetValue(serialNumber, out deviceInStore);
 				if (deviceInStore != null) {
 					lock (deviceInStore.SyncLock) {
 						if (deviceInStore.Location == DeviceLocation.InDifferentSubnet || deviceInStore.DiscoveryState == DeviceDiscoveryState.Lost) {
-							this.devicesLockSlim.EnterWriteLock();
-							try {
-								this.devices.Remove(serialNumber);
-							} finally {
-								this.devicesLockSlim.ExitWriteLock();
-							}
+							this.devices.Remove(serialNumber);
 							this.statisticsLockSlim.EnterWriteLock();
 							try {
 								this.statistics.Remove(serialNumber);
@@ -340,7 +336,7 @@ namespace ValtaNix.Service {
 					}
 				}
 			} finally {
-				this.devicesLockSlim.ExitUpgradeableReadLock();
+				this.devicesLockSlim.ExitWriteLock();
 			}
 			return removed ? deviceInStore : null;
 		}

@@ -39,5 +39,60 @@ namespace ValtaNix.Service.Tests
                 Assert.True(lost.Wait(TimeSpan.FromSeconds(20)));
             }
         }
+
+        [Fact]
+        public void LostDevice_RemovedWhileTheListIsRead_NeitherHangs()
+        {
+            using (var store = new DevicesStore())
+            {
+                var lost = new BasicDeviceInfo("SN-LOST", IPAddress.Loopback, Garvevik.Types.DeviceType.Unknown, DeviceDiscoveryState.Lost, DeviceLocation.WithinSameSubnet);
+                bool removing = true;
+                Task reader = Task.Run(() => { while (Volatile.Read(ref removing)) { Assert.NotNull(store.DeviceList); } });
+                Task remover = Task.Run(() =>
+                {
+                    for (int i = 0; i < 20000; i++)
+                    {
+                        store.AddOrUpdateDevice(lost, null);
+                        Assert.NotNull(store.RemoveDevice(lost.SerialNumber));
+                    }
+                });
+
+                Assert.True(remover.Wait(TimeSpan.FromSeconds(30)), "remover hung");
+                Volatile.Write(ref removing, false);
+                Assert.True(reader.Wait(TimeSpan.FromSeconds(5)), "reader hung");
+            }
+        }
+
+        [Fact]
+        public void DisposedSupervisor_StopsItsContextMonitorsAndHearsNoOtherMonitor()
+        {
+            int failures = 0;
+            EventHandler<EventArgs> count = (s, e) => Interlocked.Increment(ref failures);
+            // Subscribed first, so it is called before the supervisor's handler.
+            DeviceContextMonitor.ContactFailed += count;
+            var store = new DevicesStore();
+            var controller = new ServiceDeviceController();
+            var supervisor = new DeviceSupervisor(store, new UpnpMonitor(), new DevicePinger(store), controller);
+            try
+            {
+                supervisor.ContactDevice(IPAddress.Parse("127.0.0.9"), null);
+                Assert.True(ServiceFixture.WaitFor(() => failures > 0, 10));
+                supervisor.Dispose();
+                int afterDispose = failures;
+                Thread.Sleep(4000);
+                Assert.Equal(afterDispose, failures);
+
+                // Another monitor keeps polling: a handler of the disposed supervisor would throw and end its polling.
+                using (new DeviceContextMonitor("SN-OTHER", IPAddress.Parse("127.0.0.9")))
+                {
+                    Assert.True(ServiceFixture.WaitFor(() => failures > afterDispose + 1, 10));
+                }
+            }
+            finally
+            {
+                DeviceContextMonitor.ContactFailed -= count;
+                controller.Dispose();
+            }
+        }
     }
 }
