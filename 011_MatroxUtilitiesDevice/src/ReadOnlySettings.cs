@@ -157,9 +157,9 @@ namespace Matrox.Utilities.Device
 				}
 				buffer.Append(element);
 			}
-			// Add throws on a repeated path, such as two sibling elements with the same name
-			// holding text.
-			settings.Add(buffer.ToString(), value);
+			// A repeated path, such as two sibling elements with the same name holding text,
+			// keeps the last value.
+			settings[buffer.ToString()] = value;
 		}
 	}
 }

@@ -117,7 +117,7 @@ namespace Matrox.Utilities.Tests
 		[Fact]
 		public void ReadOnlySettingsAreKeyedByElementPathAndFallBackToDefaults()
 		{
-			WithDeviceFile("/rw/config/settings.xml", "<config><none/><net><port>8080</port><secure>true</secure></net><name>abc</name><ratio>0.5</ratio></config>", () =>
+			WithDeviceFile("/rw/config/settings.xml", "<config><none/><net><port>8080</port><secure>true</secure></net><name>abc</name><name>def</name><ratio>0.5</ratio></config>", () =>
 			{
 				// A decimal comma culture still reads the file's dots.
 				var culture = Thread.CurrentThread.CurrentCulture;
