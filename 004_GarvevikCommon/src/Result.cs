@@ -94,7 +94,7 @@ namespace Garvevik.Common
 
         public override string ToString()
         {
-            if (this.Value == (int)ResultValue.LowLevelError)
+            if (this.Value == (int)ResultValue.LowLevelError && this.ReturnCode.HasValue)
             {
                 return "Low-level error: " + ((GarvevikTypes.ReturnCode)this.ReturnCode.Value).ToString();
             }

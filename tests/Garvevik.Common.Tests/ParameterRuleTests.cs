@@ -69,6 +69,8 @@ namespace Garvevik.Common.Tests
             var withCode = new Result((int)ResultValue.OperationFailed) { ReturnCode = 3 };
             Assert.True(withCode == new Result((int)ResultValue.OperationFailed));
             Assert.Equal(withCode.GetHashCode(), new Result((int)ResultValue.OperationFailed).GetHashCode());
+            // A low-level error made without a code names its value.
+            Assert.Equal("LowLevelError", new Result((int)ResultValue.LowLevelError).ToString());
         }
     }
 }
