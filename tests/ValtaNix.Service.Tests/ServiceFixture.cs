@@ -112,7 +112,8 @@ namespace ValtaNix.Service.Tests
             File.Delete(this.lockFile);
             Run("mono-service", "-d:" + this.binDir + " -l:" + this.lockFile + " -n:ValtaNix.Service ValtaNix.Service.exe");
             Assert.True(WaitFor(() => File.Exists(socket), 30), "service did not start");
-            Assert.True(DeviceControllerFactory.Initialize() && DeviceControllerFactory.Instance != null, "no controller");
+            // The service opens its channel just before it publishes the controller factory on it.
+            Assert.True(WaitFor(DeviceControllerFactory.Initialize, 10) && DeviceControllerFactory.Instance != null, "no controller");
         }
 
         public void Stop()
