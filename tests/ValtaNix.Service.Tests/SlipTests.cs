@@ -78,6 +78,8 @@ namespace ValtaNix.Service.Tests
                 supervisor.ContactDevice(IPAddress.Parse("127.0.0.9"), null);
                 Assert.True(ServiceFixture.WaitFor(() => failures > 0, 10));
                 supervisor.Dispose();
+                // A failure handler already past its monitor's stop check may still finish.
+                Thread.Sleep(500);
                 int afterDispose = failures;
                 Thread.Sleep(4000);
                 Assert.Equal(afterDispose, failures);
